@@ -1,0 +1,4 @@
+namespace SolnoRix.Client.MailServer.Events
+{
+    public delegate void FileTransferStatusEventHandler(object sender, FileTransferStatusEventArgs e);
+}
