@@ -6,7 +6,7 @@ namespace SolnoRix.Wcf
 {
     public static class WcfExceptionHelper
     {
-        public static void RaiseGenericFaultException(Exception ex)
+        public static void RaiseGenericFaultException(this Exception ex)
         {
             var sb = new StringBuilder();
             AddException(sb, ex);

@@ -47,7 +47,7 @@ namespace SolnoRix.Network.Protocol.Http
             sb.AppendFormat("HTTP/1.0 400 Bad Request\r\n");
             sb.AppendFormat("Server: {0}\r\n", SeverName);
             sb.AppendFormat("Content-Type: text/html\r\n");
-            sb.AppendFormat("Content-Lenght: {0}\r\n", body.Length);
+            sb.AppendFormat("Content-Length: {0}\r\n", body.Length);
             sb.AppendFormat("\r\n");
             sb.AppendFormat("{0}", body);
 
@@ -61,7 +61,7 @@ namespace SolnoRix.Network.Protocol.Http
             sb.AppendFormat("HTTP/1.0 500 Internal Server Error\r\n");
             sb.AppendFormat("Server: {0}\r\n", SeverName);
             sb.AppendFormat("Content-Type: text/html\r\n");
-            sb.AppendFormat("Content-Lenght: {0}\r\n", body.Length);
+            sb.AppendFormat("Content-Length: {0}\r\n", body.Length);
             sb.AppendFormat("\r\n");
             sb.AppendFormat("{0}", body);
 
@@ -75,7 +75,7 @@ namespace SolnoRix.Network.Protocol.Http
             sb.AppendFormat("HTTP/1.0 404 Not Found\r\n");
             sb.AppendFormat("Server: {0}\r\n", SeverName);
             sb.AppendFormat("Content-Type: text/html\r\n");
-            sb.AppendFormat("Content-Lenght: {0}\r\n", body.Length);
+            sb.AppendFormat("Content-Length: {0}\r\n", body.Length);
             sb.AppendFormat("\r\n");
             sb.AppendFormat("{0}", body);
 
@@ -89,7 +89,7 @@ namespace SolnoRix.Network.Protocol.Http
             sb.AppendFormat("HTTP/1.0 403 Forbidden\r\n");
             sb.AppendFormat("Server: {0}\r\n", SeverName);
             sb.AppendFormat("Content-Type: text/html\r\n");
-            sb.AppendFormat("Content-Lenght: {0}\r\n", body.Length);
+            sb.AppendFormat("Content-Length: {0}\r\n", body.Length);
             sb.AppendFormat("\r\n");
             sb.AppendFormat("{0}", body);
 
@@ -187,12 +187,11 @@ namespace SolnoRix.Network.Protocol.Http
         private void ProcessCommandLine(string command)
         {
             Logger.Debug(@"Request: {0}", command);
-            // The whole line, path included, is upper-cased before matching, so file lookup relies
-            // on a case-insensitive file system.
-            command = command.ToUpper();
+            // Only the method is matched without regard to case; the path keeps its case for the
+            // file lookup.
             try
             {
-                if(command.StartsWith("GET "))
+                if(command.ToUpper().StartsWith("GET "))
                 {
                     // Expects exactly "GET <path> <version>"; a path containing a space gives more
                     // parts and a 400.

@@ -1,0 +1,38 @@
+using System.IO;
+
+namespace SolnoRix.Utility
+{
+    public static class FileUtility
+    {
+        public static string GetSafeFileName(string name)
+        {
+            return Replace(name, Path.GetInvalidFileNameChars());
+        }
+
+        public static string GetSafeFolderName(string name)
+        {
+            return Replace(Replace(name, Path.GetInvalidPathChars()), new[] { '/', '\\', ':', '*', '?', '"', '<', '>', '|' });
+        }
+
+        /// <summary>
+        /// Appends the data to the end of the file, creating it when missing, and returns the new length.
+        /// </summary>
+        public static long AppendFileData(FileInfo file, byte[] data)
+        {
+            using (var stream = new FileStream(file.FullName, FileMode.Append, FileAccess.Write))
+            {
+                stream.Write(data, 0, data.Length);
+                return stream.Length;
+            }
+        }
+
+        private static string Replace(string name, char[] invalidChars)
+        {
+            foreach (var c in invalidChars)
+            {
+                name = name.Replace(c, '_');
+            }
+            return name;
+        }
+    }
+}

@@ -1,0 +1,26 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+
+namespace SolnoRix.Tests
+{
+    internal static class TestUtil
+    {
+        public static DirectoryInfo NewTempFolder()
+        {
+            var dir = new DirectoryInfo(Path.Combine(Path.GetTempPath(), "srx-test-" + Guid.NewGuid().ToString("N")));
+            dir.Create();
+            return dir;
+        }
+
+        public static int FreePort()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            var port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+    }
+}
