@@ -15,7 +15,8 @@ namespace SolnoRix.Client.Satellite
         Connected = 4,
         Disconnecting = 5,
         Disconnected = 6,
-        Closed = 7
+        Closed = 7,
+        Disposed = 8
     }
 }
 

@@ -29,10 +29,10 @@ namespace SolnoRix.Client.Satellite
             // returning null.
             switch (configuration.SatelliteTerminalType)
             {
-                case TerminalType.DirectInternetConnection:
+                case TerminalType.DirectConnection:
                     controller = new DirectConnection();
                     break;
-                case TerminalType.InmarsatFleetBroadband:
+                case TerminalType.InmarsatFleetBroadBand:
                     // The endpoint is built here, so a null FleetBroadBand IP address or a port
                     // out of range fails inside the factory, not in the controller.
                     controller = new FleetBroadband(new IPEndPoint(configuration.FleetBroadBandIpAddress, configuration.FleetBroadBandIpPort), configuration.FleetBroadBandAccessPointName,  configuration.FleetBroadBandQosRequested, configuration.FleetBroadBandQosMinimum, configuration.FleetBroadBandActivationCommandType);
@@ -49,7 +49,7 @@ namespace SolnoRix.Client.Satellite
                         SendKeepAlives = true
                     };
                     break;
-                case TerminalType.RasDialupNetworking:
+                case TerminalType.RasConnection:
                     controller = new RasDialUpNetworking(
                         configuration.RasPhoneBookEntryName,
                         configuration.RasDeviceType,
@@ -62,7 +62,7 @@ namespace SolnoRix.Client.Satellite
                         configuration.RasPhonebookEntryOverwrite
                         );
                     break;
-                case TerminalType.Automatic:
+                case TerminalType.AutomaticConnection:
                     controller = new AutomaticConnection(
                         configuration.AutomaticConnectionPingIpAddress1, 
                         configuration.AutomaticConnectionPingIpAddress2,

@@ -75,6 +75,9 @@ namespace SolnoRix.Client.Satellite.Terminal
                     case TerminalConnectionStatus.Closed:
                         result = "Closed";
                         break;
+                    case TerminalConnectionStatus.Disposed:
+                        result = "Disposed";
+                        break;
                     default:
                         result = "Connection Status Unknown";
                         break;
