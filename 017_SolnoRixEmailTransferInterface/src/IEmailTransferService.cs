@@ -14,7 +14,7 @@ namespace SolnoRix.EmailTransfer.Interface
     public interface IEmailTransferService
     {
         [OperationContract(Action = "Authenticate", IsOneWay = false, IsInitiating = true)]
-        bool Authenticate(Guid installationId);
+        bool Authenticate(Guid installationId, string clientVersion, string machineName, string clrVersion, string osVersion);
 
         [OperationContract(Action = "Close", IsOneWay = true, IsTerminating = true)]
         void Close();

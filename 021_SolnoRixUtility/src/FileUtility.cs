@@ -9,9 +9,13 @@ namespace SolnoRix.Utility
             return Replace(name, Path.GetInvalidFileNameChars());
         }
 
+        /// <summary>
+        /// Lower case, so that names differing only in case (email addresses) share one folder
+        /// on a case-sensitive file system too.
+        /// </summary>
         public static string GetSafeFolderName(string name)
         {
-            return Replace(Replace(name, Path.GetInvalidPathChars()), new[] { '/', '\\', ':', '*', '?', '"', '<', '>', '|' });
+            return Replace(Replace(name.ToLowerInvariant(), Path.GetInvalidPathChars()), new[] { '/', '\\', ':', '*', '?', '"', '<', '>', '|' });
         }
 
         /// <summary>

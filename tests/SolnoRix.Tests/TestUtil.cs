@@ -3,6 +3,9 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 
+// Tests share ports, the mail data folder and static state, so they run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace SolnoRix.Tests
 {
     internal static class TestUtil

@@ -357,7 +357,7 @@ namespace SolnoRix.Client.MailServer.MailServerControl {
                     var email = EmailParser.ParseZippedEmailFile(emailFile);
 
                     var pendingEmail = new OutboundQueueEmailDto {
-                        Action = OutboundQueueEmailAction.SendNow,
+                        Action = OutboundQueueEmailAction.Transer,
                         Date = emailFile.CreationTime,
                         File = new EmailFileDTO {
                             UserEmailAddress = email.XSender,

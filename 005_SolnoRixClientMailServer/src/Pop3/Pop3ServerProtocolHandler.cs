@@ -196,8 +196,8 @@ namespace SolnoRix.Client.MailServer.Pop3
         {
             string password = commandLine.Substring(5);
             // Checks against the name saved by the last successful USER; on success _emailAddress
-            // is filled by ref and used to open the store.
-            if (_userAuthentication.IsValidUser(_userName, password, ref _emailAddress))
+            // is filled and used to open the store.
+            if (_userAuthentication.IsValidUser(_userName, password, out _emailAddress))
             {
                 // Set before the mail drop opens; if opening throws, the session counts as
                 // authenticated while _userMailDrop is still null.

@@ -79,6 +79,8 @@ namespace SolnoRix.Client.MailServer.Smtp
             else
             {
                 Logger.Info(String.Format("SMTP Command: {0}", line));
+                // Commands are matched in upper case; addresses keep the case they were sent in.
+                var command = line;
                 line = line.ToUpperInvariant();
 
                 if (line.StartsWith("HELO"))
@@ -91,11 +93,11 @@ namespace SolnoRix.Client.MailServer.Smtp
                 }
                 else if (line.StartsWith("MAIL FROM:"))
                 {
-                    ProcessMail(line);
+                    ProcessMail(command);
                 }
                 else if (line.StartsWith("RCPT TO:"))
                 {
-                    ProcessRcpt(line);
+                    ProcessRcpt(command);
                 }
                 else if (line.StartsWith("DATA"))
                 {

@@ -5,8 +5,6 @@ using System.ServiceModel;
 using SolnoRix.Client.AutoFileTransfer;
 using SolnoRix.Client.MailServer.Configuration;
 using SolnoRix.Client.MailServer.Data;
-using SolnoRix.Client.MailServer.Email;
-using SolnoRix.Client.MailServer.Email.NoticeToSender;
 using SolnoRix.Client.MailServer.EmailStorage;
 using SolnoRix.Client.MailServer.Events;
 using SolnoRix.Client.Satellite;
@@ -743,7 +741,7 @@ namespace SolnoRix.Client.MailServer.Transfer
 
         private static string GetEmailSenderAddress(FileInfo zippedEmailFile)
         {
-            EmailMessage email = EmailParser.ParseZippedEmailFile(zippedEmailFile);
+            Email.Email email = EmailParser.ParseZippedEmailFile(zippedEmailFile);
             return email.XSender;
         }
 
@@ -815,7 +813,7 @@ namespace SolnoRix.Client.MailServer.Transfer
                 var getUploadResult = _wcfClient.InitialiseStoreEmail(email, out offset);
                 _transferTimeoutWatcher.UsefulWorkDone();
 
-                if (getUploadResult == InitialiseStoreEmailReturn.Ok)
+                if (getUploadResult == InitialiseStoreEmailReturn.OK)
                 {
                     UploadEmailFileData(email, file, offset);
                 }
@@ -825,11 +823,11 @@ namespace SolnoRix.Client.MailServer.Transfer
                     // The list of users is passed along with the notice.
                     EmailNoticeHelper.SendNoticeOfInsufficientCreditForEmail(email.UserEmailAddress, _mailstoreRootFolder, _insufficientCreditUsers);
                 }
-                else if (getUploadResult == InitialiseStoreEmailReturn.UnknownError)
+                else if (getUploadResult == InitialiseStoreEmailReturn.ServerError)
                 {
                     LogTransferStatus($"Unknown server error initialising email upload for: {file.Name}");
                 }
-                else if (getUploadResult == InitialiseStoreEmailReturn.EmailFileSizeTooLarge)
+                else if (getUploadResult == InitialiseStoreEmailReturn.TooLarge)
                 {
                     LogTransferStatus($"{StringUtility.FormatStringKilobytes(file.Length)} email too large for User Size Limit.");
                     EmailNoticeHelper.SendNoticeOfOverSizeOutboundEmail(email, file, _mailstoreRootFolder);

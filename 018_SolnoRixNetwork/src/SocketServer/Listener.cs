@@ -138,8 +138,9 @@ namespace SolnoRix.Network.SocketServer
             // removal keeps the loop advancing if the event did not.
             while(_clientSessions.Count > 0)
             {
-                _clientSessions[0].Close();
-                RemoveClientSession(_clientSessions[0]);
+                var session = _clientSessions[0];
+                session.Close();
+                RemoveClientSession(session);
             }
             SocketUtility.SafeShutdownClose(ref _listenSocket);
         }
