@@ -513,7 +513,7 @@ namespace SolnoRix.Client.MailServer.Transfer
         }
 
         /// <summary>
-        /// networkAddressProblem is set to true only for a timeout or an endpoint-not-found error.
+        /// networkAddressProblem is set to true only for a timeout, an endpoint-not-found or a refused connection.
         /// A rejected login or any other exception leaves it false.
         /// </summary>
         private bool LoginToServer(InstallationId installationId, ClientVersionDetail clientVersion, out bool networkAddressProblem)
@@ -546,6 +546,12 @@ namespace SolnoRix.Client.MailServer.Transfer
             catch (EndpointNotFoundException ex)
             {
                 //Try another network address, no point in retrying this one
+                networkAddressProblem = true;
+                LogTransferStatus(ex);
+            }
+            catch (System.Net.Sockets.SocketException ex)
+            {
+                // Mono reports a refused connection this way rather than as EndpointNotFound.
                 networkAddressProblem = true;
                 LogTransferStatus(ex);
             }
@@ -1189,9 +1195,10 @@ namespace SolnoRix.Client.MailServer.Transfer
         }
 
         /// <summary>
-        /// Drives the transfer as the link changes state. When the link is Connecting, the terminal
-        /// is told to connect unless the transfer was cancelled. Connected runs the whole mail
-        /// session on this event's thread. Closed and Disposed tear the link down.
+        /// Drives the transfer as the link changes state. Once Initialised the link is moved to
+        /// Connecting, and then the terminal is told to connect unless the transfer was cancelled.
+        /// Connected runs the whole mail session on this event's thread. Disconnected closes the
+        /// terminal, Closed marks it Disposed, and Disposed ends the transfer.
         /// </summary>
         private void TerminalControllerConnectionStatus(object source, ConnectionStatusEventArgs e)
         {
@@ -1201,6 +1208,10 @@ namespace SolnoRix.Client.MailServer.Transfer
 
                 switch (e.ConnectionStatus)
                 {
+                    case TerminalConnectionStatus.Initialised:
+                        _satelliteTerminalController.SatelliteConnectionStatus = TerminalConnectionStatus.Connecting;
+                        break;
+
                     case TerminalConnectionStatus.Connecting:
                         if (!_transferState.CancelTransfer)
                             _satelliteTerminalController.Connect();
@@ -1212,8 +1223,12 @@ namespace SolnoRix.Client.MailServer.Transfer
                         DataLinkConnected();
                         break;
 
-                    case TerminalConnectionStatus.Closed:
+                    case TerminalConnectionStatus.Disconnected:
                         CloseDataLinkController();
+                        break;
+
+                    case TerminalConnectionStatus.Closed:
+                        _satelliteTerminalController.SatelliteConnectionStatus = TerminalConnectionStatus.Disposed;
                         break;
 
                     case TerminalConnectionStatus.Disposed:
