@@ -5,10 +5,8 @@ using System.Text;
 using System.Windows.Forms;
 using SolnoRix.Client.MailServer.Admin.MailServerControl;
 using SolnoRix.Client.MailServer.Events;
-using SolnoRix.Diagnostics.SolnoRixAppender;
 using SolnoRix.Client.UI;
 using NLog;
-using ExceptionManager=SolnoRix.Utility.ExceptionManager;
 
 namespace SolnoRix.Client.MailServer.Admin
 {
