@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using SolnoRix.Client.UI;
 using System.ComponentModel;
 using SolnoRix.Client.AutoFileTransfer.Configuration;
-using SolnoRix.Client.MailServer.Common;
 using SolnoRix.Diagnostics;
 using SolnoRix.Client.MailServer.Configuration;
 using SolnoRix.Configuration;

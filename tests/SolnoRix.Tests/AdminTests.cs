@@ -85,13 +85,12 @@ namespace SolnoRix.Tests
 
         private static StartupForm OpenStartupForm(string format, Action<StartupForm> loginComplete)
         {
-            UiTestUtil.RunUi(() =>
+            return UiTestUtil.ShowForm(() =>
             {
                 var form = new StartupForm(format);
                 form.LoginComplete += (s, e) => loginComplete(form);
-                Application.Run(form);
+                return form;
             });
-            return UiTestUtil.WaitForForm<StartupForm>();
         }
 
         [Fact]

@@ -20,6 +20,23 @@ namespace SolnoRix.Tests
         }
 
         /// <summary>
+        /// Creates the form on its own UI thread and returns it once it is shown (after Load).
+        /// </summary>
+        public static T ShowForm<T>(Func<T> create) where T : Form
+        {
+            T form = null;
+            var shown = new ManualResetEventSlim();
+            RunUi(() =>
+            {
+                form = create();
+                form.Shown += (sender, e) => shown.Set();
+                Application.Run(form);
+            });
+            Assert.True(shown.Wait(20000), typeof(T).Name + " was not shown");
+            return form;
+        }
+
+        /// <summary>
         /// Waits for an open form of type T and returns it.
         /// </summary>
         public static T WaitForForm<T>(int timeoutMilliseconds = 20000) where T : Form
@@ -35,6 +52,14 @@ namespace SolnoRix.Tests
                 Thread.Sleep(50);
             }
             throw new TimeoutException("No " + typeof(T).Name + " opened");
+        }
+
+        /// <summary>
+        /// Raises the button's Click as a user's click does, whether or not its window has focus.
+        /// </summary>
+        public static void Click(Button button)
+        {
+            typeof(Button).GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(button, new object[] { EventArgs.Empty });
         }
 
         public static TResult OnForm<TResult>(Control form, Func<TResult> func)
