@@ -113,6 +113,10 @@ namespace System.ServiceProcess
                 return;
             }
             var argv = File.ReadAllText("/proc/" + pid + "/cmdline").TrimEnd('\0').Split('\0');
+            if (!argv.Any(a => a.EndsWith("mono-service.exe")))
+            {
+                return;
+            }
             var readLink = Process.Start(new ProcessStartInfo("readlink", "/proc/" + pid + "/cwd") { UseShellExecute = false, RedirectStandardOutput = true });
             var folder = readLink.StandardOutput.ReadToEnd().Trim();
             readLink.WaitForExit();
