@@ -19,11 +19,12 @@ namespace SolnoRix.Tests
 {
     public class AdminTests
     {
+        private const string ControlAddress = "net.tcp://localhost:18733/MailServerControl";
         private static readonly object HostLock = new object();
         private static bool _hostStarted;
 
         /// <summary>
-        /// The mail server's own control service, hosted once at the tests' control address.
+        /// The mail server's own control service, hosted once on a port of its own.
         /// </summary>
         internal static void StartControlService()
         {
@@ -36,7 +37,7 @@ namespace SolnoRix.Tests
                 var file = Path.Combine(TestUtil.NewTempFolder().FullName, "MailServer.config");
                 File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MailServer.xml"), file);
                 var transferClient = new EmailTransferClient(new MailServerSettings(new ConfigurationReaderWriter(file)), new TerminalControllerFactory());
-                var config = new NetTcpServiceHostConfig { ServiceAddress = MailServerControl.ServiceAddress, MaxConcurrentCalls = 10, MaxConcurrentInstances = 10, MaxConcurrentSessions = 10 };
+                var config = new NetTcpServiceHostConfig { ServiceAddress = ControlAddress, MaxConcurrentCalls = 10, MaxConcurrentInstances = 10, MaxConcurrentSessions = 10 };
                 new NetTcpServiceHost<MailServerControlService, IMailServerControl>(config, new MailServerControlInstanceProvider(transferClient)).StartService();
                 _hostStarted = true;
             }
@@ -45,7 +46,8 @@ namespace SolnoRix.Tests
         [Fact]
         public void ClientRaisesAnEventForEachCallback()
         {
-            var client = new MailServerControlClient(MailServerControl.ServiceAddress);
+            StartControlService();
+            var client = new MailServerControlClient(ControlAddress);
             var raised = new List<string>();
             var done = new ManualResetEventSlim();
             client.TransferStarting += (s, e) => raised.Add("starting");
@@ -98,7 +100,7 @@ namespace SolnoRix.Tests
         {
             StartControlService();
             var completed = new ManualResetEventSlim();
-            var form = OpenStartupForm("net.tcp://{0}:18732/MailServerControl", f => completed.Set());
+            var form = OpenStartupForm("net.tcp://{0}:18733/MailServerControl", f => completed.Set());
             UiTestUtil.OnForm(form, () =>
             {
                 form.ServerAddressTextBox.Text = "localhost";
