@@ -88,6 +88,7 @@ namespace SolnoRix.Tests
         public ControlServiceTests(RunningServer running)
         {
             _running = running;
+            File.Delete(Path.Combine(running.Data.DataFolder.FullName, "UserAccountDb.xml"));
             ServerController.GetUserDatabase().SaveUser(new UserAccount("alice-" + _alice.Substring(6, 8), "apw", _alice, true, 0m));
             foreach (var file in running.Data.TransferOutDirectory.GetFiles())
             {
