@@ -34,8 +34,7 @@ namespace SolnoRix.Tests
                 {
                     return;
                 }
-                var file = Path.Combine(TestUtil.NewTempFolder().FullName, "MailServer.config");
-                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MailServer.xml"), file);
+                var file = TestUtil.CopyShippedFile(MailServerSettings.InitialSettingsFileName);
                 var transferClient = new EmailTransferClient(new MailServerSettings(new ConfigurationReaderWriter(file)), new TerminalControllerFactory());
                 var config = new NetTcpServiceHostConfig { ServiceAddress = ControlAddress, MaxConcurrentCalls = 10, MaxConcurrentInstances = 10, MaxConcurrentSessions = 10 };
                 new NetTcpServiceHost<MailServerControlService, IMailServerControl>(config, new MailServerControlInstanceProvider(transferClient)).StartService();

@@ -105,8 +105,7 @@ namespace SolnoRix.Tests
         [Fact]
         public void AftSettingsReadTheTemplateAndSaveAnAddedRule()
         {
-            var file = Path.Combine(TestUtil.NewTempFolder().FullName, AutoFileTransferSettings.WorkingSettingsFileName);
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, AutoFileTransferSettings.InitialSettingsFileName), file);
+            var file = TestUtil.CopyShippedFile(AutoFileTransferSettings.InitialSettingsFileName);
             var settings = new AutoFileTransferSettings(file);
             Assert.Empty(settings.AftConfiguration.IncomingFileTransfer);
             Assert.False(settings.AftConfiguration.OutgoingFileTransfer.enabled);
@@ -132,8 +131,7 @@ namespace SolnoRix.Tests
         [Fact]
         public void MailServerSettingsReadTheShippedTemplate()
         {
-            var file = Path.Combine(TestUtil.NewTempFolder().FullName, MailServerSettings.WorkingSettingsFileName);
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, MailServerSettings.InitialSettingsFileName), file);
+            var file = TestUtil.CopyShippedFile(MailServerSettings.InitialSettingsFileName);
             var settings = new MailServerSettings(new ConfigurationReaderWriter(file));
 
             Assert.Equal(Guid.Empty, settings.InstallationIdentifier.Guid);

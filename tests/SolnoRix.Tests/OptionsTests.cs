@@ -25,7 +25,7 @@ namespace SolnoRix.Tests
             System.ServiceProcess.ServiceController.Folder = TestUtil.NewTempFolder().FullName;
             var dataFolder = new MailServerDataFolder().DataFolder;
             _settingsFile = Path.Combine(dataFolder.FullName, MailServerSettings.WorkingSettingsFileName);
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, MailServerSettings.InitialSettingsFileName), _settingsFile, true);
+            TestUtil.CopyShippedFile(MailServerSettings.InitialSettingsFileName, _settingsFile);
             _form = UiTestUtil.ShowForm(() => new OptionsForm());
         }
 

@@ -16,9 +16,7 @@ namespace SolnoRix.Tests
     {
         internal static TerminalConfiguration ShippedConfiguration()
         {
-            var file = Path.Combine(TestUtil.NewTempFolder().FullName, "MailServer.config");
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MailServer.xml"), file);
-            return new TerminalConfiguration(new ConfigurationReaderWriter(file));
+            return new TerminalConfiguration(new ConfigurationReaderWriter(TestUtil.CopyShippedFile("MailServer.xml")));
         }
 
         private class Recorder

@@ -32,7 +32,7 @@ namespace SolnoRix.Tests
         public RunningServer()
         {
             var settingsFile = Path.Combine(Data.DataFolder.FullName, MailServerSettings.WorkingSettingsFileName);
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, MailServerSettings.InitialSettingsFileName), settingsFile, true);
+            TestUtil.CopyShippedFile(MailServerSettings.InitialSettingsFileName, settingsFile);
             var settings = new MailServerSettings(new ConfigurationReaderWriter(settingsFile));
             settings.LocalPop3Port = Pop3Port;
             settings.LocalSmtpPort = SmtpPort;

@@ -17,6 +17,17 @@ namespace SolnoRix.Tests
             return dir;
         }
 
+        /// <summary>
+        /// Copies a settings template shipped beside the assemblies to target (into a new temp
+        /// folder when none is given) and returns the copy's path.
+        /// </summary>
+        public static string CopyShippedFile(string shippedName, string target = null)
+        {
+            target = target ?? Path.Combine(NewTempFolder().FullName, shippedName);
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, shippedName), target, true);
+            return target;
+        }
+
         public static int FreePort()
         {
             var l = new TcpListener(IPAddress.Loopback, 0);

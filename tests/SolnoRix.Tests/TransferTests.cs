@@ -88,8 +88,7 @@ namespace SolnoRix.Tests
 
         internal EmailTransferClient NewClient(TerminalType terminal = TerminalType.DirectConnection, int fleetBroadbandPort = 5454)
         {
-            var file = Path.Combine(TestUtil.NewTempFolder().FullName, "MailServer.config");
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MailServer.xml"), file);
+            var file = TestUtil.CopyShippedFile(MailServerSettings.InitialSettingsFileName);
             var settings = new MailServerSettings(new ConfigurationReaderWriter(file));
             settings.InstallationIdentifier = new InstallationId(_installation);
             settings.SatelliteConfiguration.SatelliteTerminalType = terminal;
