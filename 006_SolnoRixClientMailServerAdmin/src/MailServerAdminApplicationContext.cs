@@ -64,6 +64,8 @@ namespace SolnoRix.Client.MailServer.Admin
             // A successful login with the saved address skips the login window entirely.
             if (AttemptLoginWithLastKnownDetails(wcfAddressFormat, serverAddress))
             {
+                // Assigned so that Save writes it: Mono saves a user setting never assigned as empty.
+                Settings.Default.MailServerAddress = serverAddress;
                 // Show the main window
                 ShowMainWindow(_wcfClient, serverAddress);
             }

@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using SolnoRix.Client.MailServer.Admin;
 using SolnoRix.Client.MailServer.Admin.MailServerControl;
+using SolnoRix.Client.MailServer.Admin.Properties;
 using SolnoRix.Client.MailServer.Configuration;
 using SolnoRix.Client.MailServer.Events;
 using SolnoRix.Client.MailServer.MailServerControl;
@@ -82,6 +84,29 @@ namespace SolnoRix.Tests
                 "starting", "status working", "error broken", "up alice a.zip 10", "up 5", "up done",
                 "down b.zip", "down 7", "down done", "listing", "listed 1", "complete"
             }, raised);
+        }
+
+        [Fact]
+        public void AutomaticSignInSavesTheAddressForTheNextStart()
+        {
+            using (new RunningServer())
+            {
+                // A first start: no user settings saved yet (Mono keeps them in LOCALDATA/COMPANY/APP_*).
+                var localData = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+                foreach (var folder in Directory.GetDirectories(localData).SelectMany(d => Directory.GetDirectories(d, "SolnoRix.Tests*")))
+                {
+                    Directory.Delete(folder, true);
+                }
+                Settings.Default.Reload();
+                UiTestUtil.RunUi(() => Application.Run(new MailServerAdminApplicationContext()));
+                var main = UiTestUtil.WaitForForm<MainForm>();
+                Assert.EndsWith("localhost", UiTestUtil.OnForm(main, () => main.Text));
+
+                // File > Exit: the settings are saved as the window closes.
+                UiTestUtil.OnForm(main, () => main.Close());
+                Settings.Default.Reload();
+                Assert.Equal("localhost", Settings.Default.MailServerAddress);
+            }
         }
 
         private static StartupForm OpenStartupForm(string format, Action<StartupForm> loginComplete)
