@@ -134,6 +134,22 @@ namespace SolnoRix.Tests
             Assert.Equal(2, Store(_bob).InboxEmailCount);
         }
 
+        [Fact]
+        public void RefusedAddressIsSkippedAndTheWorkingOneIsTriedFirstNextTime()
+        {
+            const string refused = "net.tcp://127.0.0.1:18730/EmailTransferService";
+            const string working = "net.tcp://127.0.0.1:18731/EmailTransferService";
+            ServerAddressListHelper.SaveLastKnownGoodTransferServiceAddress(refused);
+            QueueAtShore(_bob, "welcome", "Hello Bob");
+
+            Transfer(NewClient());
+
+            Assert.Contains("Connection refused", Assert.Single(_errors));
+            Assert.Equal(1, Store(_bob).InboxEmailCount);
+            SolnoRix.Client.MailServer.Properties.Settings.Default.Reload();
+            Assert.Equal(new[] { working, refused }, ServerAddressListHelper.GetServerAddressList());
+        }
+
         [Theory]
         [InlineData(TerminalType.AutomaticConnection)]
         [InlineData(TerminalType.IridiumOpenPort)]

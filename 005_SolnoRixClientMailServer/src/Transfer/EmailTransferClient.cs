@@ -425,11 +425,22 @@ namespace SolnoRix.Client.MailServer.Transfer
 
         /// <summary>
         /// Opens a new channel to the given address and signs in. networkAddressProblem is only
-        /// meaningful when this returns false.
+        /// meaningful when this returns false; a refused connection sets it.
         /// </summary>
         private bool TryConnection(string address, InstallationId installationId, out bool networkAddressProblem)
         {
-            InitialiseWcfConnection(address);
+            try
+            {
+                InitialiseWcfConnection(address);
+            }
+            catch (System.Net.Sockets.SocketException ex)
+            {
+                // Mono connects when the channel is created, and reports a refused connection this
+                // way rather than as EndpointNotFound.
+                networkAddressProblem = true;
+                LogTransferStatus(ex);
+                return false;
+            }
             return LoginToServer(installationId, _clientVersion, out networkAddressProblem);
         }
 
@@ -513,7 +524,7 @@ namespace SolnoRix.Client.MailServer.Transfer
         }
 
         /// <summary>
-        /// networkAddressProblem is set to true only for a timeout, an endpoint-not-found or a refused connection.
+        /// networkAddressProblem is set to true only for a timeout or an endpoint-not-found error.
         /// A rejected login or any other exception leaves it false.
         /// </summary>
         private bool LoginToServer(InstallationId installationId, ClientVersionDetail clientVersion, out bool networkAddressProblem)
@@ -546,12 +557,6 @@ namespace SolnoRix.Client.MailServer.Transfer
             catch (EndpointNotFoundException ex)
             {
                 //Try another network address, no point in retrying this one
-                networkAddressProblem = true;
-                LogTransferStatus(ex);
-            }
-            catch (System.Net.Sockets.SocketException ex)
-            {
-                // Mono reports a refused connection this way rather than as EndpointNotFound.
                 networkAddressProblem = true;
                 LogTransferStatus(ex);
             }
