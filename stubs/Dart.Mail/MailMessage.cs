@@ -113,11 +113,13 @@ namespace Dart.Mail
                 var mixed = new Multipart("mixed") { text };
                 foreach (var attachment in _attachments)
                 {
-                    var part = new MimePart(MimeTypes.GetMimeType(attachment.FileName))
+                    var mimeType = MimeTypes.GetMimeType(attachment.FileName);
+                    var part = new MimePart(mimeType)
                     {
                         Content = new MimeContent(new MemoryStream(File.ReadAllBytes(attachment.Content.FullName))),
                         ContentDisposition = new ContentDisposition(ContentDisposition.Attachment),
-                        ContentTransferEncoding = ContentEncoding.Base64,
+                        // An attached mail stays readable as a mail: MIME allows no base64 for message/rfc822.
+                        ContentTransferEncoding = mimeType == "message/rfc822" ? ContentEncoding.EightBit : ContentEncoding.Base64,
                         FileName = attachment.FileName
                     };
                     mixed.Add(part);

@@ -150,6 +150,10 @@ namespace SolnoRix.Tests
             proxy.ForwardOutboundEmail(stripped, "captain@shore.example");
             var forwarded = proxy.GetOutboundEmails().Single(m => m.To == "captain@shore.example");
             Assert.Equal("FW: Noon report", forwarded.Subject);
+            var forwardedEml = ZipEmailFileUtility.UnzipEmailFile(new FileInfo(Path.Combine(_running.Data.TransferOutDirectory.FullName, forwarded.File.FileName)), folder.FullName);
+            var original = Assert.IsType<MimeKit.MessagePart>(Assert.Single(MimeKit.MimeMessage.Load(forwardedEml.FullName).Attachments)).Message;
+            Assert.Equal("Noon report", original.Subject);
+            Assert.Equal("51N", original.TextBody.Trim());
 
             proxy.DeleteOutboundEmail(stripped);
             Assert.Equal(new[] { forwarded.File.FileName }, proxy.GetOutboundEmails().Select(m => m.File.FileName));
