@@ -64,8 +64,6 @@ namespace SolnoRix.Client.MailServer.Admin
             // A successful login with the saved address skips the login window entirely.
             if (AttemptLoginWithLastKnownDetails(wcfAddressFormat, serverAddress))
             {
-                // Assigned so that Save writes it: Mono saves a user setting never assigned as empty.
-                Settings.Default.MailServerAddress = serverAddress;
                 // Show the main window
                 ShowMainWindow(_wcfClient, serverAddress);
             }
@@ -160,6 +158,9 @@ namespace SolnoRix.Client.MailServer.Admin
         /// <param name="serverAddress">The server address.</param>
         private void ShowMainWindow(MailServerControlClient wcfClient, string serverAddress)
         {
+            // The address signed in to, from either path, is the one saved at exit. Assigned even
+            // when unchanged: Mono saves a user setting never assigned as empty.
+            Settings.Default.MailServerAddress = serverAddress;
             // Create the main window
             _mainForm = new MainForm(wcfClient, serverAddress);
             // Closing the main window ends the application, since the context owns no other form

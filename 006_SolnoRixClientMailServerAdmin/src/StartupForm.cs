@@ -61,7 +61,6 @@ namespace SolnoRix.Client.MailServer.Admin
                 client.MailServerControlProxy.Login();
                 MailServerWcfClient = client;
                 LoginOk = true;
-                Settings.Default.MailServerAddress = ServerAddress;
                 Close();
             }
             catch (Exception ex)
