@@ -150,6 +150,35 @@ namespace SolnoRix.Tests
             Assert.Equal(new[] { working, refused }, ServerAddressListHelper.GetServerAddressList());
         }
 
+        /// <summary>
+        /// The service saves the last good address under its own exe and config; each run loads
+        /// them in a new app domain, as mono-service does, so the second run is the service after
+        /// a restart.
+        /// </summary>
+        [Fact]
+        public void LastGoodAddressIsTriedFirstAfterTheServiceRestarts()
+        {
+            const string second = "net.tcp://localhost:8731/EmailTransferService";
+            RunAsTheService(() => ServerAddressListHelper.SaveLastKnownGoodTransferServiceAddress(second));
+            Assert.Equal(second, RunAsTheService(() => AppDomain.CurrentDomain.SetData("result", ServerAddressListHelper.GetServerAddressList().First())));
+        }
+
+        private static object RunAsTheService(CrossAppDomainDelegate run)
+        {
+            var exe = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "bin", "SolnoRix.Client.MailServer.Service.exe"));
+            var domain = AppDomain.CreateDomain("SolnoRix.Tests", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = exe + ".config" });
+            try
+            {
+                domain.ExecuteAssembly(exe);
+                domain.DoCallBack(run);
+                return domain.GetData("result");
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
         [Theory]
         [InlineData(TerminalType.AutomaticConnection)]
         [InlineData(TerminalType.IridiumOpenPort)]
