@@ -17,6 +17,8 @@ namespace SolnoRix.Wcf
 
         public T CreateChannel()
         {
+            // A factory made by an earlier call is closed, not left open.
+            Close();
             _channelFactory = new ChannelFactory<T>(GetNetTcpBinding(), _serviceEndpointAddress);
 
             return _channelFactory.CreateChannel();
@@ -24,6 +26,7 @@ namespace SolnoRix.Wcf
 
         public T CreateDuplexChannel(object callbackObject)
         {
+            Close();
             _channelFactory = new DuplexChannelFactory<T>(callbackObject, GetNetTcpBinding(), _serviceEndpointAddress);
 
             return _channelFactory.CreateChannel();

@@ -71,6 +71,9 @@ namespace SolnoRix.Wcf
             catch (Exception ex)
             {
                 Logger.Error(ex);
+                // A host that did not open is not left half built, and the caller is told.
+                _serviceHost?.Abort();
+                throw;
             }
         }
 

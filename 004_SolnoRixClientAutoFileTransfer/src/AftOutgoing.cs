@@ -172,9 +172,9 @@ namespace SolnoRix.Client.AutoFileTransfer
                     storeMessage.StoreOutboundEmail(emailStreamReader);
                 }
 
-                // If a move fails, that file is logged and skipped while the rest are still moved.
-                // Because a failed move leaves the file in the target folder, it will be sent
-                // again.
+                // If a move or delete fails, that file is logged and skipped while the rest are
+                // still moved or deleted. Because a failure leaves the file in the target folder,
+                // it will be sent again.
                 if (_configuration.archive)
                 {
                     foreach (var file in files)
@@ -186,7 +186,14 @@ namespace SolnoRix.Client.AutoFileTransfer
                 {
                     foreach (var file in files)
                     {
-                        file.Delete();
+                        try
+                        {
+                            file.Delete();
+                        }
+                        catch (Exception ex)
+                        {
+                            Logger.Error(ex);
+                        }
                     }
                 }
             }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.ServiceModel;
 using System.Windows.Forms;
 using SolnoRix.Client.MailServer.Admin.Properties;
 using SolnoRix.Client.MailServer.Configuration;
@@ -99,6 +100,11 @@ namespace SolnoRix.Client.MailServer.Admin
                 // Logged at Info level because an unreachable saved address is an expected case,
                 // not an error.
                 Logger.Info("Failed to login with default server address: {0}.  Error: {1}", serverAddress, ex.Message);
+                // The channel of the failed login is not used again, so it is not left open.
+                if (_wcfClient != null)
+                {
+                    ((ICommunicationObject)_wcfClient.MailServerControlProxy).Abort();
+                }
             }
             return false;
         }

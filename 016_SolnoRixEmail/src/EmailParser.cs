@@ -90,8 +90,7 @@ namespace SolnoRix.Email
         }
 
         /// <summary>
-        /// The unzipped copy is deleted after parsing; if parsing throws, it stays in the temp
-        /// folder.
+        /// The unzipped copy is deleted after parsing, also when parsing throws.
         /// </summary>
         public static Email ParseZippedEmailFile(FileInfo zipFile)
         {
@@ -99,10 +98,14 @@ namespace SolnoRix.Email
 
             var contentFile = ZipEmailFileUtility.UnzipEmailFile(zipFile, tempDir);
 
-            var email = ParseEmailFile(contentFile);
-            contentFile.Delete();
-
-            return email;
+            try
+            {
+                return ParseEmailFile(contentFile);
+            }
+            finally
+            {
+                contentFile.Delete();
+            }
         }
     }
 }

@@ -31,6 +31,11 @@ namespace SolnoRix.ServiceProcess
 
         public string GetServiceStatus()
         {
+            if (_serviceController != null)
+            {
+                // Status is cached by the controller; Refresh reads the service's state now.
+                _serviceController.Refresh();
+            }
             return _serviceController != null
                        ? _serviceController.Status.ToString()
                        : "Unknown";
@@ -41,11 +46,18 @@ namespace SolnoRix.ServiceProcess
             if (_serviceController != null)
             {
                 // Only these two states trigger a start; Running or any pending state is left
-                // alone.
+                // alone. A paused service is continued, since Start works only on a stopped one.
                 if ((_serviceController.Status == ServiceControllerStatus.Stopped)
                     || (_serviceController.Status == ServiceControllerStatus.Paused))
                 {
-                    _serviceController.Start();
+                    if (_serviceController.Status == ServiceControllerStatus.Paused)
+                    {
+                        _serviceController.Continue();
+                    }
+                    else
+                    {
+                        _serviceController.Start();
+                    }
                     // WaitForStatus throws a TimeoutException if Running is not reached within 60
                     // seconds.
                     _serviceController.WaitForStatus(ServiceControllerStatus.Running, new TimeSpan(0, 0, 60));

@@ -74,7 +74,7 @@ namespace SolnoRix.Zip {
 			FileInfo zipFile = new FileInfo(
 				Path.Combine(
 					outputDirectory,
-					emailFile.Name.Replace(EmailFileExtension, CompressedEmailFileExtension)));
+					Path.ChangeExtension(emailFile.Name, CompressedEmailFileExtension)));
 			
 			QuickZip.Zip(zipFile.FullName, true, false, false, emailFile.FullName);
 			// Refresh so the returned FileInfo reports the archive just written, rather than the
@@ -107,7 +107,7 @@ namespace SolnoRix.Zip {
 			}
 
 			// Assume the .eml file has same base name as the zip file.
-			string emlFileName = zipFile.Name.Replace(zipFile.Extension, EmailFileExtension);
+			string emlFileName = Path.ChangeExtension(zipFile.Name, EmailFileExtension);
 
 			// query the zipfile for the file names and locate the .eml file
 			QuickZipItem[] zipItems = QuickZip.GetZipContents(zipFile.FullName, EmailFileSpec);

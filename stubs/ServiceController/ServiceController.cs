@@ -69,6 +69,25 @@ namespace System.ServiceProcess
             }
         }
 
+        /// <summary>
+        /// Status is read from the lock file each time, so there is nothing cached to refresh.
+        /// </summary>
+        public void Refresh()
+        {
+        }
+
+        /// <summary>
+        /// mono-service resumes a paused service on SIGUSR2.
+        /// </summary>
+        public void Continue()
+        {
+            var pid = RunningPid();
+            if (pid > 0)
+            {
+                Process.Start("kill", "-USR2 " + pid).WaitForExit();
+            }
+        }
+
         public void Start()
         {
             var lines = File.ReadAllLines(CommandFile);

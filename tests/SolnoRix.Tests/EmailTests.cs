@@ -97,6 +97,11 @@ namespace SolnoRix.Tests
 
             var renamed = zip.CopyTo(Path.Combine(dir.FullName, "other.zip"));
             Assert.Throws<Exception>(() => ZipEmailFileUtility.UnzipEmailFile(renamed, dir.FullName));
+            // An upper-case extension still gives a .zip beside the mail, not the mail overwritten.
+            var upper = new FileInfo(Path.Combine(dir.FullName, "MAIL.EML"));
+            File.WriteAllText(upper.FullName, RawMail);
+            Assert.Equal("MAIL.zip", ZipEmailFileUtility.ZipEmailFile(upper, dir.FullName).Name);
+            Assert.Equal(RawMail, File.ReadAllText(upper.FullName));
             var junk = new FileInfo(Path.Combine(dir.FullName, "junk.zip"));
             File.WriteAllText(junk.FullName, "not a zip");
             Assert.False(ZipEmailFileUtility.IsZipFileReadable(junk));

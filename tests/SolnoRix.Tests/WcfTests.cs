@@ -52,6 +52,11 @@ namespace SolnoRix.Tests
                 // Mono sends its own generic reason in place of the fault's text.
                 Assert.Throws<FaultException>(() => channel.Fail());
                 Assert.Equal("[Unknown-IP]", RemoteEndpointHelper.GetClientIpAddressDetails());
+
+                // A host that cannot open, here on the address in use, tells its caller.
+                Assert.ThrowsAny<Exception>(() => new ServiceHostHelper<EchoService, IEchoService>(address, new NetTcpBinding(SecurityMode.None)).StartService());
+                var config = new NetTcpServiceHostConfig { ServiceAddress = address, MaxConcurrentCalls = 1, MaxConcurrentInstances = 1, MaxConcurrentSessions = 1 };
+                Assert.ThrowsAny<Exception>(() => new NetTcpServiceHost<EchoService, IEchoService>(config).StartService());
             }
             finally
             {
