@@ -294,9 +294,13 @@ namespace SolnoRix.Client.MailServer
             {
                 CheckOutgoingAftFolders();
 
-                if (!_isStopCalled)
+                // Checked under the lock that Stop holds, so the timer is not restarted after it.
+                lock (_syncLock)
                 {
-                    _aftTimer.Start();
+                    if (!_isStopCalled)
+                    {
+                        _aftTimer.Start();
+                    }
                 }
             }
             catch (Exception exception)
@@ -483,6 +487,9 @@ namespace SolnoRix.Client.MailServer
             catch (Exception e)
             {
                 Logger.Error(e);
+                // No transfer runs to complete, so the handler is removed and the timer restarted
+                // as its completion would.
+                EmailTransferComplete(this, EventArgs.Empty);
             }
         }
 
@@ -512,9 +519,12 @@ namespace SolnoRix.Client.MailServer
         {
             try
             {
-                if (!_isStopCalled)
+                lock (_syncLock)
                 {
-                    _timer.Start();
+                    if (!_isStopCalled)
+                    {
+                        _timer.Start();
+                    }
                 }
             }
             catch (Exception ex)

@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Xml.Serialization;
 
 namespace SolnoRix.Client.MailServer.Data
@@ -7,7 +8,8 @@ namespace SolnoRix.Client.MailServer.Data
     {
         [NonSerialized]
         [XmlIgnore]
-        private const string PassPhrase = "CHANGE_ME_PASSPHRASE";
+        // The key for the stored passwords comes from the hosting program's settings, not the code.
+        private static readonly string PassPhrase = ConfigurationManager.AppSettings["User.Account.Pass.Phrase"];
 
         public UserAccount()
         {

@@ -523,7 +523,7 @@ namespace SolnoRix.Client.MailServer.Options
             // applyButton
             // 
             this.applyButton.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
-            this.applyButton.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+            this.applyButton.DialogResult = System.Windows.Forms.DialogResult.None;
             this.applyButton.Location = new System.Drawing.Point(587, 398);
             this.applyButton.Name = "applyButton";
             this.applyButton.Size = new System.Drawing.Size(104, 25);

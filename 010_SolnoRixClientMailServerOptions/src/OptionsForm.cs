@@ -363,9 +363,9 @@ namespace SolnoRix.Client.MailServer.Options
         }
 
         /// <summary>
-        /// This returns true only when the settings were written. A null installation ID or a
-        /// rejected satellite setup switches to the relevant tab and returns false. Any exception
-        /// is displayed and also gives false.
+        /// This returns true only when the settings were written. A null installation ID, a port
+        /// or time flagged by its validator, or a rejected satellite setup switches to the
+        /// relevant tab and returns false. Any exception is displayed and also gives false.
         /// </summary>
         private bool SaveSettingsToConfigFile()
         {
@@ -385,8 +385,18 @@ namespace SolnoRix.Client.MailServer.Options
                     return false;
                 }
 
-                // Int32.Parse throws on text that failed validation, such as "abc". The catch
-                // below turns that into false, and the service is not restarted.
+                // Ports and times that the validators flag are not saved, and the service is not
+                // restarted.
+                SmtpPortTextBoxValidating(this, new CancelEventArgs());
+                Pop3PortTextBoxValidating(this, new CancelEventArgs());
+                TransferTimesTextBoxValidating(this, new CancelEventArgs());
+                if (errorProvider1.GetError(smtpPortTextBox) != "" || errorProvider1.GetError(pop3PortTextBox) != ""
+                    || errorProvider1.GetError(transferTimesTextBox) != "")
+                {
+                    tabControl1.SelectedTab = generalTabPage;
+                    return false;
+                }
+
                 _mailServerSettings.LocalSmtpPort = Int32.Parse(smtpPortTextBox.Text);
                 _mailServerSettings.LocalPop3Port = Int32.Parse(pop3PortTextBox.Text);
 
@@ -417,7 +427,7 @@ namespace SolnoRix.Client.MailServer.Options
 
         /// <summary>
         /// The service is stopped before deleting so that its data files are not in use. If any
-        /// deletion throws, the catch runs and StartService is skipped.
+        /// deletion throws, the catch shows the error and starts the service again.
         /// </summary>
         private void ClearCacheButtonClick(Object sender, EventArgs e)
         {
@@ -492,6 +502,7 @@ namespace SolnoRix.Client.MailServer.Options
             catch (Exception exception)
             {
                 ExceptionManager.DisplayException("", exception);
+                RestartMailService();
             }
         }
 

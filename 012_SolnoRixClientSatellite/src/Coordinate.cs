@@ -32,9 +32,8 @@ namespace SolnoRix.Client.Satellite
         {
             CoordinateType = type;
             // Decimal minutes are folded into degrees first, so 55 and 39.93 become 55.6655 before
-            // formatting. A negative degree value with positive minutes moves toward zero instead
-            // of away from it.
-            degrees += (decimalMinutes / 60.0);
+            // formatting. The minutes take the sign of the degrees, so -1 and 15.5 become -1.2583.
+            degrees += (degrees < 0 ? -decimalMinutes : decimalMinutes) / 60.0;
             DisplayValue = DecimalDegreestoDegreesMinutesSeconds(degrees, CoordinateType);
         }
         #endregion
@@ -68,9 +67,19 @@ namespace SolnoRix.Client.Satellite
             coordinate -= minutes;
             coordinate *= 60.0;
 
-            // Seconds are rounded, not floored, so a remainder of 59.6 shows as "60" and the
-            // minutes are not carried. For example, 10.99999 gives 10°59'60".
+            // Seconds are rounded, not floored; a remainder of 59.5 or more rounds to 60, which is
+            // carried into the minutes (and degrees). For example, 10.99999 gives 11°00'00".
             var seconds = Math.Round(coordinate);
+            if (seconds >= 60)
+            {
+                seconds = 0;
+                minutes++;
+                if (minutes >= 60)
+                {
+                    minutes = 0;
+                    degrees++;
+                }
+            }
             char zeroChar;
             Char.TryParse("0", out zeroChar);
             var deg = degrees.ToString(CultureInfo.InvariantCulture);

@@ -76,6 +76,8 @@ namespace SolnoRix.Tests
                 UiTestUtil.Click(Field<Button>("applyButton"));
             });
 
+            // Save Change(s) leaves the window open, with no Cancel result for a modal caller.
+            Assert.Equal(DialogResult.None, UiTestUtil.OnForm(_form, () => _form.DialogResult));
             var saved = new MailServerSettings(new ConfigurationReaderWriter(_settingsFile));
             Assert.Equal(installation, saved.InstallationIdentifier.Guid);
             Assert.Equal(1110, saved.LocalPop3Port);
@@ -83,6 +85,22 @@ namespace SolnoRix.Tests
             Assert.Equal("06:00,18:30", saved.TransferTimesGmt);
             Assert.Equal(TerminalType.InmarsatFleetBroadBand, saved.SatelliteConfiguration.SatelliteTerminalType);
             Assert.Equal(5454, saved.SatelliteConfiguration.FleetBroadBandIpPort);
+        }
+
+        [Fact]
+        public void ApplySavesNoPortOrTimeThatFailsValidation()
+        {
+            UiTestUtil.OnForm(_form, () =>
+            {
+                Field<InstallationIdUserControl>("installationIdUserControl1").InstallationIdentifier = new InstallationId(Guid.NewGuid());
+                Field<TextBox>("pop3PortTextBox").Text = "0";
+                Field<TextBox>("transferTimesTextBox").Text = "6:00";
+                UiTestUtil.Click(Field<Button>("applyButton"));
+            });
+
+            var saved = new MailServerSettings(new ConfigurationReaderWriter(_settingsFile));
+            Assert.Equal(110, saved.LocalPop3Port);
+            Assert.NotEqual("6:00", saved.TransferTimesGmt);
         }
 
         [Fact]

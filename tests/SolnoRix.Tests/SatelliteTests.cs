@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using SolnoRix.Client.Satellite;
 using SolnoRix.Client.Satellite.Configuration;
@@ -112,7 +113,7 @@ namespace SolnoRix.Tests
         public void OpenPortStatusPageGivesConnectionSignalAndPosition()
         {
             var port = TestUtil.FreePort();
-            var page = OpenPortTerminal.Program.Start(port, "0", "13", "-05:30.000", "12:15.000");
+            var page = OpenPortTerminal.Program.Start(port, "0", "13", "-05:30.000", "112:15.000");
             try
             {
                 var openPort = new OpenPort(new Uri($"http://127.0.0.1:{port}/text_status.ssi"), "127.0.0.1", "127.0.0.1", 1);
@@ -125,12 +126,31 @@ namespace SolnoRix.Tests
                 Assert.Equal(TerminalConnectionStatus.Disconnected, openPort.SatelliteConnectionStatus);
                 Assert.Equal(new[] { 80 }, signals);
                 Assert.Equal(-5.5, position.Latitude, 6);
-                Assert.Equal(12.25, position.Longitude, 6);
-                Assert.Equal("5°30'00\"S 12°15'00\"E", position.Position);
+                Assert.Equal(112.25, position.Longitude, 6);
+                Assert.Equal("5°30'00\"S 112°15'00\"E", position.Position);
             }
             finally
             {
                 page.Close();
+            }
+        }
+
+        [Fact]
+        public void OpenPortKeepsPollingAfterAFailedStatusRequest()
+        {
+            var openPort = new OpenPort(new Uri($"http://127.0.0.1:{TestUtil.FreePort()}/text_status.ssi"), "127.0.0.1", "127.0.0.1", 1);
+            openPort.Initialise();
+            var timer = (System.Timers.Timer)typeof(OpenPort).GetField("_statusTimer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(openPort);
+            try
+            {
+                // As the timer does when it elapses (AutoReset off), with no status page to answer.
+                timer.Stop();
+                typeof(OpenPort).GetMethod("StatusTimerElapsed", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(openPort, new object[] { timer, null });
+                Assert.True(timer.Enabled);
+            }
+            finally
+            {
+                openPort.Close();
             }
         }
 
@@ -140,6 +160,9 @@ namespace SolnoRix.Tests
             Assert.Equal("118°35'55\"W", new Coordinate(CoordinateType.Longitude, -118.59870306).DisplayValue);
             Assert.Equal("55°39'56\"N", new Coordinate(CoordinateType.Latitude, 55, 39.93).DisplayValue);
             Assert.Equal("0°00'00\"S", new Coordinate(CoordinateType.Latitude, -0.0000001).DisplayValue);
+            Assert.Equal("1°15'30\"W", new Coordinate(CoordinateType.Longitude, -1, 15.5).DisplayValue);
+            Assert.Equal("11°00'00\"N", new Coordinate(CoordinateType.Latitude, 10.99999).DisplayValue);
+            Assert.Equal("10°30'00\"N", new Coordinate(CoordinateType.Latitude, 10.49999).DisplayValue);
         }
 
         [Fact]

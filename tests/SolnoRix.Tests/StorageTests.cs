@@ -25,6 +25,8 @@ namespace SolnoRix.Tests
             var reloaded = new XmlUserDatabase(file);
             Assert.Equal(2, reloaded.ListUserAccounts().Count);
             Assert.Equal("alice@ship.example", reloaded.GetUser("Alice").EmailAddress);
+            // Encrypted with the pass phrase from the program's settings (the tests' App.config).
+            Assert.Equal("s3cret!", StringCipher.Decrypt(reloaded.GetUser("alice").EncryptedPassword, "tests-pass-phrase"));
             Assert.Equal("alice", reloaded.GetUserByEmailAddress("ALICE@ship.example").Username);
             Assert.Null(reloaded.GetUser("nobody"));
             Assert.True(reloaded.IsValidEmailAddress("bob@ship.example"));

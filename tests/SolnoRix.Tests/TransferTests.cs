@@ -207,6 +207,35 @@ namespace SolnoRix.Tests
         }
 
         [Fact]
+        public void TerminalThatCannotBeMadeEndsTheTransfer()
+        {
+            var client = NewClient(TerminalType.InmarsatFleetBroadBand, 70000);
+
+            Transfer(client);
+
+            Assert.Contains(_errors, e => e.Contains("port"));
+        }
+
+        /// <summary>
+        /// The earlier transfer's flag is set as a chunk timeout leaves it; the next transfer's
+        /// first upload sends no chunk (no credit).
+        /// </summary>
+        [Fact]
+        public void EarlierChunkTimeoutBringsNoRetryIntoTheNextTransfer()
+        {
+            SendFromShip("one");
+            var client = NewClient();
+            var state = (EmailTransferState)typeof(EmailTransferClient).GetField("_transferState", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(client);
+            state.UploadEmailDataTimedOut = true;
+            var statuses = new List<string>();
+            client.TransferStatus += (s, e) => statuses.Add(e.StatusMessage);
+
+            Transfer(client);
+
+            Assert.DoesNotContain("Retrying transfer", statuses);
+        }
+
+        [Fact]
         public void InboundChoicesReachTheServerAtTheNextSession()
         {
             QueueAtShore(_bob, "a-normal", "n");

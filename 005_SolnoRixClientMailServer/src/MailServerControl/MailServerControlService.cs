@@ -436,8 +436,9 @@ namespace SolnoRix.Client.MailServer.MailServerControl {
                 var emailTransferQueue = new EmailTransferQueue();
                 emailTransferQueue.DeleteOutboundEmail(email.File.FileName);
 
-                _clientCallbackProxy.TransferStatus(message);
+                // The sender's notice goes first, so a failed callback cannot skip it.
                 SendNoticeOfDeletedOutboundEmail(email);
+                _clientCallbackProxy.TransferStatus(message);
             } catch (Exception ex) {
                 Logger.Error(ex);
                 ex.RaiseGenericFaultException();

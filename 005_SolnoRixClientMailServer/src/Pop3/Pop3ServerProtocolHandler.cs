@@ -188,6 +188,8 @@ namespace SolnoRix.Client.MailServer.Pop3
             }
             else
             {
+                // An earlier USER's name is not kept, so a following PASS signs in to no account.
+                _userName = string.Empty;
                 AddResponseToBuffer("-ERR Unknown user.\r\n", true);
             }
         }
@@ -195,17 +197,16 @@ namespace SolnoRix.Client.MailServer.Pop3
         private void HandlePassCommand(string commandLine)
         {
             string password = commandLine.Substring(5);
-            // Checks against the name saved by the last successful USER; on success _emailAddress
-            // is filled and used to open the store.
+            // Checks against the name saved by the last USER (none after an unknown one); on
+            // success _emailAddress is filled and used to open the store.
             if (_userAuthentication.IsValidUser(_userName, password, out _emailAddress))
             {
-                // Set before the mail drop opens; if opening throws, the session counts as
-                // authenticated while _userMailDrop is still null.
-                _authenticated = true;
-
                 Dictionary<int, IMailDropItem> mailDropItems = _mailStoreFactory.GetUserMailStore(_emailAddress).MailDrop;
 
                 _userMailDrop = new Pop3MailDrop(mailDropItems);
+
+                // Set once the mail drop is open; if opening throws, the session stays signed out.
+                _authenticated = true;
 
                 AddResponseToBuffer(string.Format("+OK maildrop has {0} messages ({1} octets)\r\n",
                                               _userMailDrop.MessageCount, _userMailDrop.MailBoxSize), true);

@@ -169,6 +169,7 @@ namespace SolnoRix.Client.MailServer.Smtp
         private void ProcessEhlo()
         {
             _smtpEmail.Reset();
+            _mailTransactionState = MailTransactionState.None;
             _heloReceived = true;
             AddResponseToBuffer(String.Format("250 {0}\r\n", Environment.MachineName), true);
         }

@@ -106,9 +106,8 @@ namespace SolnoRix.Client.MailServer.Transfer
 
                 deletedEmailNotice.Body = body.ToString();
 
-                // Delivered to the X-Sender of the queued mail, not to email.UserEmailAddress,
-                // which is only logged and used in the To header.
-                IMailStore mailstore = new MailStore(fileEmail.XSender, mailstoreRootFolder);
+                // Delivered to the owner of the queued mail, the address in the To header.
+                IMailStore mailstore = new MailStore(email.UserEmailAddress, mailstoreRootFolder);
                 mailstore.StoreInboundEmail(deletedEmailNotice.GetEmailStream());
             }
             catch (Exception ex)

@@ -114,9 +114,10 @@ namespace SolnoRix.Client.MailServer.Transfer
                     _transferState.CancelTransfer = false;
                     _transferState.TransferInProgress = true;
 
-                    // The retry count is reset for each transfer, so the retry limit applies per
-                    // transfer rather than over the object's lifetime.
+                    // The retry count and the chunk timeout flag are reset for each transfer, so the
+                    // retry limit applies per transfer and an earlier timeout brings no retry here.
                     _transferState.RetryCount = 0;
+                    _transferState.UploadEmailDataTimedOut = false;
                 }
 
                 // From here on, TransferInProgress is cleared only by OnTransferComplete, which
@@ -390,6 +391,8 @@ namespace SolnoRix.Client.MailServer.Transfer
                     while (IsTransferRetryRequired())
                     {
                         _transferState.RetryCount++;
+                        // Each session's flag tells of its own chunks only.
+                        _transferState.UploadEmailDataTimedOut = false;
 
                         LogTransferStatus("Retrying transfer");
                         LogTransferStatus($"Transfer Retry: {_transferState.RetryCount}");
@@ -998,19 +1001,22 @@ namespace SolnoRix.Client.MailServer.Transfer
         }
 
         /// <summary>
-        /// Sent at the start of every session. The list is cleared in finally even when a send
-        /// fails, so choices that were not delivered are dropped rather than resent.
+        /// Sent at the start of every session, from a copy taken under the lock. The copied choices
+        /// are removed in finally even when a send fails, so choices that were not delivered are
+        /// dropped rather than resent; a choice recorded meanwhile stays for the next session.
         /// </summary>
         private void SendUserChoicesForIncomingEmail()
         {
+            var choices = new Dictionary<string, IncomingEmailUserChoice>();
             try
             {
-                // No lock is taken here, so a choice recorded while this loop runs can make the
-                // enumeration throw. That exception is caught and logged, and the list is still
-                // cleared.
-                foreach (var incomingFileName in _incomingEmailUserChoices.Keys)
+                lock (_syncLock)
                 {
-                    switch (_incomingEmailUserChoices[incomingFileName])
+                    choices = new Dictionary<string, IncomingEmailUserChoice>(_incomingEmailUserChoices);
+                }
+                foreach (var incomingFileName in choices.Keys)
+                {
+                    switch (choices[incomingFileName])
                     {
                         case IncomingEmailUserChoice.HighPriority:
                             _wcfClient.IncomingEmailIsHighPriority(incomingFileName);
@@ -1034,7 +1040,14 @@ namespace SolnoRix.Client.MailServer.Transfer
             }
             finally
             {
-                _incomingEmailUserChoices.Clear();
+                lock (_syncLock)
+                {
+                    // Removes a copied choice only if it was not changed since the copy.
+                    foreach (var choice in choices)
+                    {
+                        ((ICollection<KeyValuePair<string, IncomingEmailUserChoice>>)_incomingEmailUserChoices).Remove(choice);
+                    }
+                }
             }
         }
 
@@ -1183,6 +1196,9 @@ namespace SolnoRix.Client.MailServer.Transfer
             catch (Exception ex)
             {
                 LogTransferStatus(ex);
+                // A failed start brings no terminal event that would end the transfer, so the link
+                // is taken down here; with or without a controller that leads to TransferComplete.
+                DisconnectDataLink();
             }
         }
 

@@ -53,6 +53,8 @@ namespace SolnoRix.Network.SocketServer
             {
                 Logger.Error(ex);
                 _listenSocket = null;
+                // The caller must know that nothing listens, e.g. when the port is in use.
+                throw;
             }
         }
 
@@ -72,7 +74,10 @@ namespace SolnoRix.Network.SocketServer
                     var clientSession = new ClientSession(clientSocket, protocolHandler);
                     Logger.Info("Client connected from IP: {0}", clientSession.ClientIpAddressString);
                     clientSession.Closed += ClientSessionClosed;
-                    _clientSessions.Add(clientSession);
+                    lock(_clientSessions)
+                    {
+                        _clientSessions.Add(clientSession);
+                    }
                     // The session is registered before it starts so its Closed event can find and
                     // remove it.
                     clientSession.StartHandshake();
@@ -96,8 +101,8 @@ namespace SolnoRix.Network.SocketServer
         }
 
         /// <summary>
-        /// Raised from session threads, so removal can run concurrently with accepts on the same
-        /// list.
+        /// Raised from session threads, so removal can run concurrently with accepts; the list is
+        /// only changed under its lock.
         /// </summary>
         private void ClientSessionClosed(object sender, EventArgs e)
         {
@@ -116,9 +121,12 @@ namespace SolnoRix.Network.SocketServer
         {
             try
             {
-                if(_clientSessions.Contains(clientSession))
+                lock(_clientSessions)
                 {
-                    _clientSessions.Remove(clientSession);
+                    if(_clientSessions.Contains(clientSession))
+                    {
+                        _clientSessions.Remove(clientSession);
+                    }
                 }
             }
             catch(Exception ex)
@@ -135,12 +143,16 @@ namespace SolnoRix.Network.SocketServer
             }
             _closed = true;
             // Close raises Closed, which normally removes the session already; the explicit
-            // removal keeps the loop advancing if the event did not.
-            while(_clientSessions.Count > 0)
+            // removal keeps the loop advancing if the event did not. Both run on this thread, so
+            // they take the lock again inside it.
+            lock(_clientSessions)
             {
-                var session = _clientSessions[0];
-                session.Close();
-                RemoveClientSession(session);
+                while(_clientSessions.Count > 0)
+                {
+                    var session = _clientSessions[0];
+                    session.Close();
+                    RemoveClientSession(session);
+                }
             }
             SocketUtility.SafeShutdownClose(ref _listenSocket);
         }

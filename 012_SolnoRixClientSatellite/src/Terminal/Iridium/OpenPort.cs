@@ -15,7 +15,7 @@ namespace SolnoRix.Client.Satellite.Terminal.Iridium
 
         private readonly Uri _statusPageUri;
         private readonly Regex _latitudeRegex = new Regex("<p>Latitude: (?<lat_degrees>-?\\d\\d):(?<lat_minutes>\\d\\d\\.\\d\\d\\d)</p>", RegexOptions.IgnoreCase | RegexOptions.Compiled);
-        private readonly Regex _longitudeRegex = new Regex("<p>Longitude: (?<long_degrees>-?\\d\\d):(?<long_minutes>\\d\\d\\.\\d\\d\\d)</p>", RegexOptions.IgnoreCase | RegexOptions.Compiled);
+        private readonly Regex _longitudeRegex = new Regex("<p>Longitude: (?<long_degrees>-?\\d\\d\\d?):(?<long_minutes>\\d\\d\\.\\d\\d\\d)</p>", RegexOptions.IgnoreCase | RegexOptions.Compiled);
         private readonly Regex _connectionStatusRegex = new Regex("<p>Connected: (?<connected>1|0)</p>", RegexOptions.IgnoreCase | RegexOptions.Compiled);
         /// <summary>
         /// Unlike the other patterns, this one is case-sensitive and not compiled. It accepts only
@@ -201,13 +201,16 @@ namespace SolnoRix.Client.Satellite.Terminal.Iridium
             try
             {
                 RefreshTerminalStatus();
-                // AutoReset is off, so the timer is restarted only after a successful refresh. A
-                // single failed request stops polling.
-                _statusTimer.Start();
             }
             catch (Exception ex)
             {
                 Logger.Warn(ex, "Could not get status update from Iridium OpenPort terminal.");
+            }
+            finally
+            {
+                // AutoReset is off, so the timer is restarted after every request, failed or not,
+                // until Close disposes it.
+                _statusTimer?.Start();
             }
         }
 

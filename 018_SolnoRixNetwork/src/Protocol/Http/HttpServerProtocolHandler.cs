@@ -103,8 +103,8 @@ namespace SolnoRix.Network.Protocol.Http
             var sb = new StringBuilder();
             sb.AppendFormat("HTTP/1.0 200 OK\r\n");
             sb.AppendFormat("Server: {0}\r\n", SeverName);
-            // Local time in day/month/year form rather than the HTTP date format.
-            sb.AppendFormat("Last-Modified:  {0}\r\n", fi.LastWriteTime.ToString("dd/MM/yyyy HH:mm:ss"));
+            // In the HTTP date format (RFC 1123, GMT).
+            sb.AppendFormat("Last-Modified:  {0}\r\n", fi.LastWriteTimeUtc.ToString("R"));
 
             if(fi.Extension.Equals(".txt", StringComparison.InvariantCultureIgnoreCase))
             {
