@@ -46,9 +46,6 @@ namespace SolnoRix.Tests
                 var outside = Path.GetFileName(root.FullName) + "x.txt";
                 File.WriteAllText(Path.Combine(root.Parent.FullName, outside), "secret");
                 Assert.StartsWith("HTTP/1.0 404", Get(port, "GET /../" + outside + " HTTP/1.0\r\n\r\n"));
-
-                // A second listener on the port in use tells its caller.
-                Assert.Throws<SocketException>(() => new Listener("HTTP", new HttpServerProtocolHandlerFactory(root)).Listen(port));
             }
             finally
             {

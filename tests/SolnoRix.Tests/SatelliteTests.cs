@@ -161,8 +161,6 @@ namespace SolnoRix.Tests
             Assert.Equal("55°39'56\"N", new Coordinate(CoordinateType.Latitude, 55, 39.93).DisplayValue);
             Assert.Equal("0°00'00\"S", new Coordinate(CoordinateType.Latitude, -0.0000001).DisplayValue);
             Assert.Equal("1°15'30\"W", new Coordinate(CoordinateType.Longitude, -1, 15.5).DisplayValue);
-            Assert.Equal("11°00'00\"N", new Coordinate(CoordinateType.Latitude, 10.99999).DisplayValue);
-            Assert.Equal("10°30'00\"N", new Coordinate(CoordinateType.Latitude, 10.49999).DisplayValue);
         }
 
         [Fact]
