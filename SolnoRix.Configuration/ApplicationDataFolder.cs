@@ -12,11 +12,11 @@ namespace SolnoRix.Configuration
         public ApplicationDataFolder(string manufacturerName, string productName, string applicationName)
         {
             // Get/Create manufacturer folder in Application Data directory, use this as the base for our file storage
-            var solnoRixRoot = new DirectoryInfo(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), manufacturerName));
-            CreateDirectory(solnoRixRoot);
+            var manufacturerRootFolder = new DirectoryInfo(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), manufacturerName));
+            CreateDirectory(manufacturerRootFolder);
 
             // Get/Create product subfolder
-            var productRootFolder = new DirectoryInfo(Path.Combine(solnoRixRoot.FullName, productName));
+            var productRootFolder = new DirectoryInfo(Path.Combine(manufacturerRootFolder.FullName, productName));
             CreateDirectory(productRootFolder);
 
             // Get/Create application subfolder

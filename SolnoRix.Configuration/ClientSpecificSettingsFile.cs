@@ -60,11 +60,11 @@ namespace SolnoRix.Configuration
         public void CreateWorkingCopy()
         {
             var executingFile = new FileInfo(Assembly.GetExecutingAssembly().Location);
-            var outgoingClientSpecificSettingsFile = new FileInfo(Path.Combine(executingFile.DirectoryName, _initialSettingsFileName));
-            outgoingClientSpecificSettingsFile.Refresh();
+            var initialSettingsFile = new FileInfo(Path.Combine(executingFile.DirectoryName, _initialSettingsFileName));
+            initialSettingsFile.Refresh();
             // Checked even when the working copy already exists, so a missing template always
             // throws.
-            if (outgoingClientSpecificSettingsFile.Exists == false)
+            if (initialSettingsFile.Exists == false)
             {
                 throw new FileNotFoundException("Could not find blank client specific settings file: " + _initialSettingsFileName);
             }
@@ -74,7 +74,7 @@ namespace SolnoRix.Configuration
             {
                 // CopyTo without overwrite throws if the file appears between the Exists check and
                 // the copy.
-                outgoingClientSpecificSettingsFile.CopyTo(_clientSpecificSettingsFileInfo.FullName);
+                initialSettingsFile.CopyTo(_clientSpecificSettingsFileInfo.FullName);
                 _clientSpecificSettingsFileInfo.Refresh();
             }
         }

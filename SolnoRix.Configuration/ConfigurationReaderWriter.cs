@@ -48,13 +48,13 @@ namespace SolnoRix.Configuration
         /// Any exception while reading, including I/O errors, counts as invalid. With XmlResolver
         /// null, external references are not fetched during the scan.
         /// </summary>
-        private static bool ValidateXml(FileInfo configurationFileName)
+        private static bool ValidateXml(FileInfo configurationFile)
         {
             bool retVal = true;
 
             try
             {
-                using (var fileStream = configurationFileName.OpenRead())
+                using (var fileStream = configurationFile.OpenRead())
                 {
                     var reader = new XmlTextReader(fileStream);
                     reader.XmlResolver = null;
