@@ -147,10 +147,7 @@ namespace SolnoRix.Client.AutoFileTransfer
                 Logger.Info("Sending AFT Outgoing to: {0} From: {1}", _configuration.to, _configuration.from);
 
                 // Store Mail
-                var mailServerData = new MailServerDataFolder();
-                var directoryInfo = mailServerData.MailStoreDirectory;
-
-                IMailStore storeMessage = new MailStore(_configuration.from, directoryInfo);
+                IMailStore mailStore = new MailStore(_configuration.from, new MailServerDataFolder().MailStoreDirectory);
 
                 var multipart = new MultiPartEmail();
                 // The envelope sender and receiver are set along with the From and To headers, so
@@ -169,7 +166,7 @@ namespace SolnoRix.Client.AutoFileTransfer
 
                 using (var emailStreamReader = multipart.GetEmailStream())
                 {
-                    storeMessage.StoreOutboundEmail(emailStreamReader);
+                    mailStore.StoreOutboundEmail(emailStreamReader);
                 }
 
                 // If a move or delete fails, that file is logged and skipped while the rest are
