@@ -432,7 +432,7 @@ namespace SolnoRix.Client.MailServer
                 }
                 else
                 {
-                    RestartTranferTimer();
+                    RestartTransferTimer();
                 }
             }
             catch (Exception ex)
@@ -503,7 +503,7 @@ namespace SolnoRix.Client.MailServer
                 lock (_syncLock)
                 {
                     _emailTransferClient.TransferComplete -= EmailTransferComplete;
-                    RestartTranferTimer();
+                    RestartTransferTimer();
                 }
             }
             catch (Exception ex)
@@ -513,9 +513,9 @@ namespace SolnoRix.Client.MailServer
         }
 
         /// <summary>
-        /// Restarts the tranfer timer.
+        /// Restarts the transfer timer.
         /// </summary>
-        private void RestartTranferTimer()
+        private void RestartTransferTimer()
         {
             try
             {
@@ -536,8 +536,8 @@ namespace SolnoRix.Client.MailServer
         /// <summary>
         /// Initialises the mail server control host.
         /// </summary>
-        /// <param name="emailTansferClient">The email tansfer client.</param>
-        private void InitialiseMailServerControlHost(IEmailTransferClient emailTansferClient)
+        /// <param name="emailTransferClient">The email transfer client.</param>
+        private void InitialiseMailServerControlHost(IEmailTransferClient emailTransferClient)
         {
             try
             {
@@ -550,7 +550,7 @@ namespace SolnoRix.Client.MailServer
                                      MaxConcurrentSessions = 100
                                  };
 
-                var instanceProvider = new MailServerControlInstanceProvider(emailTansferClient);
+                var instanceProvider = new MailServerControlInstanceProvider(emailTransferClient);
                 _mailServerControlHost = new NetTcpServiceHost<MailServerControlService, IMailServerControl>(hostConfig, instanceProvider);
                 _mailServerControlHost.StartService();
             }

@@ -27,9 +27,9 @@ namespace SolnoRix.Client.MailServer.MailServerControl {
             }
             
             _clientCallbackProxy = OperationContext.Current.GetCallbackChannel<IMailServerControlCallback>();
-            var protocol = _clientCallbackProxy as IContextChannel;
-            if(protocol != null) {
-                protocol.OperationTimeout = new TimeSpan(0, 5, 0);
+            var contextChannel = _clientCallbackProxy as IContextChannel;
+            if(contextChannel != null) {
+                contextChannel.OperationTimeout = new TimeSpan(0, 5, 0);
             }
 
             OperationContext.Current.Channel.Closed += WcfChannelClosed;

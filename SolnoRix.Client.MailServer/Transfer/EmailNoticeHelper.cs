@@ -72,13 +72,13 @@ namespace SolnoRix.Client.MailServer.Transfer
             {
                 Logger.Info(string.Format("Sending deleted email notice to user: {0}", email.UserEmailAddress));
 
-                Email.Email fileEmail = EmailParser.ParseZippedEmailFile(file);
+                Email.Email oversizeEmail = EmailParser.ParseZippedEmailFile(file);
 
                 Email.Email deletedEmailNotice = new Email.Email();
                 deletedEmailNotice.XSender = MailServerConfiguration.PostmasterEmailAddress;
                 deletedEmailNotice.From = MailServerConfiguration.PostmasterEmailAddress;
                 deletedEmailNotice.To = email.UserEmailAddress;
-                deletedEmailNotice.Subject = string.Format("Notice: Your email (sent {0}) was too large for upload to the server.", fileEmail.Date);
+                deletedEmailNotice.Subject = string.Format("Notice: Your email (sent {0}) was too large for upload to the server.", oversizeEmail.Date);
                 deletedEmailNotice.XReceivers.Add(email.UserEmailAddress);
 
                 StringBuilder body = new StringBuilder();
@@ -88,13 +88,13 @@ namespace SolnoRix.Client.MailServer.Transfer
                 body.AppendLine();
                 body.AppendLine("Details of the deleted email follow:");
                 body.AppendLine();
-                body.Append(string.Format("From: {0}", fileEmail.From));
+                body.Append(string.Format("From: {0}", oversizeEmail.From));
                 body.AppendLine();
-                body.Append(string.Format("To: {0}", fileEmail.To));
+                body.Append(string.Format("To: {0}", oversizeEmail.To));
                 body.AppendLine();
-                body.Append(string.Format("Subject: {0}", fileEmail.Subject));
+                body.Append(string.Format("Subject: {0}", oversizeEmail.Subject));
                 body.AppendLine();
-                body.Append(string.Format("Date: {0}", fileEmail.Date));
+                body.Append(string.Format("Date: {0}", oversizeEmail.Date));
                 body.AppendLine();
                 body.AppendLine();
                 body.AppendLine("To avoid having further messages rejected, reduce the size of the emails you send:");

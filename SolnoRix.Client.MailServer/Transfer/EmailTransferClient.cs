@@ -360,11 +360,11 @@ namespace SolnoRix.Client.MailServer.Transfer
         {
             try
             {
-                var serviceAddressListTried = ServerAddressListHelper.GetServerAddressList();
+                var serviceAddressList = ServerAddressListHelper.GetServerAddressList();
                 var workingServiceAddress = string.Empty;
                 bool foundWorkingServiceAddress = false;
 
-                foreach (var serviceAddressUri in serviceAddressListTried)
+                foreach (var serviceAddressUri in serviceAddressList)
                 {
                     bool networkAddressProblem;
                     if (TryConnection(serviceAddressUri, _installationId, out networkAddressProblem))
@@ -824,24 +824,24 @@ namespace SolnoRix.Client.MailServer.Transfer
 
 
                 long offset;
-                var getUploadResult = _wcfClient.InitialiseStoreEmail(email, out offset);
+                var uploadResult = _wcfClient.InitialiseStoreEmail(email, out offset);
                 _transferTimeoutWatcher.UsefulWorkDone();
 
-                if (getUploadResult == InitialiseStoreEmailReturn.OK)
+                if (uploadResult == InitialiseStoreEmailReturn.OK)
                 {
                     UploadEmailFileData(email, file, offset);
                 }
-                else if (getUploadResult == InitialiseStoreEmailReturn.InsufficientCredit)
+                else if (uploadResult == InitialiseStoreEmailReturn.InsufficientCredit)
                 {
                     LogTransferStatus($"{email.UserEmailAddress} has insufficient credit to send {StringUtility.FormatStringKilobytes(file.Length)} email.");
                     // The list of users is passed along with the notice.
                     EmailNoticeHelper.SendNoticeOfInsufficientCreditForEmail(email.UserEmailAddress, _mailstoreRootFolder, _insufficientCreditUsers);
                 }
-                else if (getUploadResult == InitialiseStoreEmailReturn.ServerError)
+                else if (uploadResult == InitialiseStoreEmailReturn.ServerError)
                 {
                     LogTransferStatus($"Unknown server error initialising email upload for: {file.Name}");
                 }
-                else if (getUploadResult == InitialiseStoreEmailReturn.TooLarge)
+                else if (uploadResult == InitialiseStoreEmailReturn.TooLarge)
                 {
                     LogTransferStatus($"{StringUtility.FormatStringKilobytes(file.Length)} email too large for User Size Limit.");
                     EmailNoticeHelper.SendNoticeOfOverSizeOutboundEmail(email, file, _mailstoreRootFolder);
