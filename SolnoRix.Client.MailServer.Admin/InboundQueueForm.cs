@@ -180,9 +180,7 @@ namespace SolnoRix.Client.MailServer.Admin
         {
             try
             {
-                ListViewItem item;
-
-                item = new ListViewItem();
+                var item = new ListViewItem();
                 // The first column holds only the priority icon, so its text is left empty.
                 item.SubItems[0].Text = string.Empty;
                 // Invariant culture gives the same date text on every machine, whatever the

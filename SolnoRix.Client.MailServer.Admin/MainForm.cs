@@ -210,8 +210,8 @@ namespace SolnoRix.Client.MailServer.Admin
                 // pattern is used in every handler below.
                 if (InvokeRequired)
                 {
-                    var dpc = new FileTransferStatusEventHandler(MailServerControlClientFileUploadStarting);
-                    Invoke(dpc, new object[] { source, e });
+                    var handler = new FileTransferStatusEventHandler(MailServerControlClientFileUploadStarting);
+                    Invoke(handler, new object[] { source, e });
                 }
                 else
                 {
@@ -231,8 +231,8 @@ namespace SolnoRix.Client.MailServer.Admin
             {
                 if (InvokeRequired)
                 {
-                    var dpc = new FileTransferStatusEventHandler(MailServerControlClientFileUploadProgress);
-                    Invoke(dpc, new object[] { source, e });
+                    var handler = new FileTransferStatusEventHandler(MailServerControlClientFileUploadProgress);
+                    Invoke(handler, new object[] { source, e });
                 }
                 else
                 {
@@ -264,8 +264,8 @@ namespace SolnoRix.Client.MailServer.Admin
             {
                 if (InvokeRequired)
                 {
-                    var dpc = new FileTransferStatusEventHandler(MailServerControlClientFileUploadComplete);
-                    Invoke(dpc, new object[] { source, e });
+                    var handler = new FileTransferStatusEventHandler(MailServerControlClientFileUploadComplete);
+                    Invoke(handler, new object[] { source, e });
                 }
                 else
                 {
@@ -285,8 +285,8 @@ namespace SolnoRix.Client.MailServer.Admin
             {
                 if (InvokeRequired)
                 {
-                    var dpc = new FileTransferStatusEventHandler(MailServerControlClientFileDownloadStarting);
-                    Invoke(dpc, new object[] { source, e });
+                    var handler = new FileTransferStatusEventHandler(MailServerControlClientFileDownloadStarting);
+                    Invoke(handler, new object[] { source, e });
                 }
                 else
                 {
@@ -306,8 +306,8 @@ namespace SolnoRix.Client.MailServer.Admin
             {
                 if (InvokeRequired)
                 {
-                    var dpc = new FileTransferStatusEventHandler(MailServerControlClientFileDownloadProgress);
-                    Invoke(dpc, new object[] { source, e });
+                    var handler = new FileTransferStatusEventHandler(MailServerControlClientFileDownloadProgress);
+                    Invoke(handler, new object[] { source, e });
                 }
                 else
                 {
@@ -331,8 +331,8 @@ namespace SolnoRix.Client.MailServer.Admin
             {
                 if (InvokeRequired)
                 {
-                    var dpc = new FileTransferStatusEventHandler(MailServerControlClientFileDownloadComplete);
-                    Invoke(dpc, new object[] { source, e });
+                    var handler = new FileTransferStatusEventHandler(MailServerControlClientFileDownloadComplete);
+                    Invoke(handler, new object[] { source, e });
                 }
                 else
                 {
@@ -361,12 +361,12 @@ namespace SolnoRix.Client.MailServer.Admin
             {
                 if (InvokeRequired)
                 {
-                    var dpc = new TransferStatusEventHandler(MailServerControlClientTransferError);
-                    Invoke(dpc, new object[] {source, e});
+                    var handler = new TransferStatusEventHandler(MailServerControlClientTransferError);
+                    Invoke(handler, new object[] {source, e});
                 }
                 else
                 {
-                    AddnewTransferLogMessageToList(e.StatusMessage, TransferLogIcons.Error);
+                    AddNewTransferLogMessageToList(e.StatusMessage, TransferLogIcons.Error);
                     statusToolStripStatusLabel.Text = "Transfer Error";
                 }
             }
@@ -382,12 +382,12 @@ namespace SolnoRix.Client.MailServer.Admin
             {
                 if (InvokeRequired)
                 {
-                    var dpc = new TransferStatusEventHandler(MailServerControlClientTransferStatus);
-                    Invoke(dpc, new object[] { source, e });
+                    var handler = new TransferStatusEventHandler(MailServerControlClientTransferStatus);
+                    Invoke(handler, new object[] { source, e });
                 }
                 else
                 {
-                    AddnewTransferLogMessageToList(e.StatusMessage, TransferLogIcons.Information);
+                    AddNewTransferLogMessageToList(e.StatusMessage, TransferLogIcons.Information);
                 }
             }
             catch (Exception ex)
@@ -400,7 +400,7 @@ namespace SolnoRix.Client.MailServer.Admin
         /// Every log row is also written to NLog at the matching level. Any failure is only logged,
         /// so one bad message never interrupts the caller.
         /// </summary>
-        private void AddnewTransferLogMessageToList(string message, TransferLogIcons messageType)
+        private void AddNewTransferLogMessageToList(string message, TransferLogIcons messageType)
         {
             try
             {
@@ -448,8 +448,8 @@ namespace SolnoRix.Client.MailServer.Admin
             {
                 if (InvokeRequired)
                 {
-                    var dpc = new EventHandler(MailServerControlClientTransferStarting);
-                    Invoke(dpc, new object[] { sender, e });
+                    var handler = new EventHandler(MailServerControlClientTransferStarting);
+                    Invoke(handler, new object[] { sender, e });
                 }
                 else
                 {
@@ -476,8 +476,8 @@ namespace SolnoRix.Client.MailServer.Admin
             {
                 if (InvokeRequired)
                 {
-                    var dpc = new EventHandler(MailServerControlClientTransferComplete);
-                    Invoke(dpc, new object[] { sender, e });
+                    var handler = new EventHandler(MailServerControlClientTransferComplete);
+                    Invoke(handler, new object[] { sender, e });
                 }
                 else
                 {
@@ -528,12 +528,12 @@ namespace SolnoRix.Client.MailServer.Admin
                 {
                     // The method group is converted to a delegate so Invoke can call back into
                     // this same method on the UI thread.
-                    Action<string> dpc = DisplayInboundEmailListingMessage;
-                    Invoke(dpc, new object[] { message });
+                    Action<string> handler = DisplayInboundEmailListingMessage;
+                    Invoke(handler, new object[] { message });
                 }
                 else
                 {
-                    AddnewTransferLogMessageToList(message, TransferLogIcons.Information);
+                    AddNewTransferLogMessageToList(message, TransferLogIcons.Information);
                     statusToolStripStatusLabel.Text = message;
                 }
             }
