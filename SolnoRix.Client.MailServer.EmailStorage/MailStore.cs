@@ -186,7 +186,7 @@ namespace SolnoRix.Client.MailServer.EmailStorage
             // Refresh so Length reports the written size rather than the state before writing.
             newEmail.Refresh();
             Logger.Info("Email file: {0} Size: {1} Bytes", newEmail.Name, newEmail.Length);
-            return (newEmail.FullName);
+            return newEmail.FullName;
         }
 
     }
