@@ -51,24 +51,24 @@ namespace SolnoRix.Client.MailServer.Options
         {
             try
             {
-                var wsFile = AutoFileTransferSettings.WorkingSettingsFile;
+                var workingSettingsFile = AutoFileTransferSettings.WorkingSettingsFile;
 
                 // When the working file is missing, it is created first so the constructor below
                 // always gets a path. Refresh updates the cached FileInfo so it sees the new file.
-                if (!wsFile.Exists)
+                if (!workingSettingsFile.Exists)
                 {
                     Logger.Info("AFT settings file does not exist: {0}",
-                        wsFile.FullName);
+                        workingSettingsFile.FullName);
                     AutoFileTransferSettings.CreateWorkingSettingsFile();
-                    wsFile.Refresh();
+                    workingSettingsFile.Refresh();
                     Logger.Info("Created AFT settings file: {0}",
-                        wsFile.FullName);
+                        workingSettingsFile.FullName);
                 }
                 Logger.Info("Loading AFT settings from: {0}",
-                    wsFile.FullName);
+                    workingSettingsFile.FullName);
                 _aftSettings =
                     new AutoFileTransferSettings(
-                        wsFile.FullName);
+                        workingSettingsFile.FullName);
             }
             catch (Exception exception)
             {
@@ -88,20 +88,20 @@ namespace SolnoRix.Client.MailServer.Options
                     AddIncomingFileToList(setting);
                 }
 
-                var val = _aftSettings.AftConfiguration.OutgoingFileTransfer.interval;
+                var interval = _aftSettings.AftConfiguration.OutgoingFileTransfer.interval;
                 // NumericUpDown.Value throws ArgumentOutOfRangeException outside Minimum..Maximum,
                 // so the stored interval is clamped into the designer range of 30 to 600 seconds
                 // first. For example, a stored 5 shows as 30 and a stored 900 shows as 600.
                 // Opening and saving without touching the control writes the clamped value back.
-                if ((decimal) val > outgoingTimerIntervalNumericUpDown.Maximum)
+                if (interval > outgoingTimerIntervalNumericUpDown.Maximum)
                 {
-                    val = (int) outgoingTimerIntervalNumericUpDown.Maximum;
+                    interval = (int) outgoingTimerIntervalNumericUpDown.Maximum;
                 }
-                if ((decimal) val < outgoingTimerIntervalNumericUpDown.Minimum)
+                if (interval < outgoingTimerIntervalNumericUpDown.Minimum)
                 {
-                    val = (int) outgoingTimerIntervalNumericUpDown.Minimum;
+                    interval = (int) outgoingTimerIntervalNumericUpDown.Minimum;
                 }
-                outgoingTimerIntervalNumericUpDown.Value = val;
+                outgoingTimerIntervalNumericUpDown.Value = interval;
                 outgoingFileCheckEnabledCheckBox.Checked = _aftSettings.AftConfiguration.OutgoingFileTransfer.enabled;
 
                 foreach (OutgoingFile  setting in _aftSettings.AftConfiguration.OutgoingFileTransfer.OutgoingFiles)

@@ -470,14 +470,13 @@ namespace SolnoRix.Client.MailServer.Options
 
                 if (clearCacheMailStoreCheckBox.Checked)
                 {
-                    MessageBoxButtons buttonOkCancel = MessageBoxButtons.OKCancel;
                     DialogResult result = MessageBox.Show(this,
                                                           "Warning: clearing the User Mail Store will delete any downloaded" +
                                                           " emails that have not been picked up by your email client (e.g. Outlook).\r\n\r\n"
                                                           +
                                                           "Are you are sure you want to delete User Mail Store files?",
                                                           "Clear Cache - User Mail Store",
-                                                          buttonOkCancel,
+                                                          MessageBoxButtons.OKCancel,
                                                           MessageBoxIcon.Exclamation);
 
                     // Choosing Cancel skips only the mail store deletion. The other ticked items
@@ -486,9 +485,7 @@ namespace SolnoRix.Client.MailServer.Options
                     {
                         Logger.Info("Deleting local user mail store");
 
-                        var directoryInfo = new DirectoryInfo(new MailServerDataFolder().MailStoreDirectory.FullName);
-
-                        Directory.Delete(directoryInfo.FullName, true);
+                        Directory.Delete(new MailServerDataFolder().MailStoreDirectory.FullName, true);
                     }
                 }
 
@@ -674,7 +671,7 @@ namespace SolnoRix.Client.MailServer.Options
         {
             try
             {
-                var result = false;
+                var invalidTimeFound = false;
                 transferTimesTextBox.Text = transferTimesTextBox.Text.Replace(" ", "");
                 if (transferTimesTextBox.Text.Length > 0)
                 {
@@ -689,12 +686,12 @@ namespace SolnoRix.Client.MailServer.Options
                                                     String.Format(
                                                         "All times must be in 24 hour clock format HH:MM, e.g. 09:27 or 17:30.  '{0}' is not a valid time.",
                                                         transferTime));
-                            result = true;
+                            invalidTimeFound = true;
                             break;
                         }
                     }
                 }
-                if (!result)
+                if (!invalidTimeFound)
                 {
                     errorProvider1.SetError(transferTimesTextBox, "");
                 }
