@@ -19,28 +19,28 @@ namespace SolnoRix.Client.MailServer.Service
             _server = new ServerController();
             // Each lifecycle event only writes one log line; handlers are attached once, here, for
             // the life of the service.
-            _server.Starting += _server_Starting;
-            _server.Started += _server_Started;
-            _server.Stopping += _server_Stopping;
-            _server.Stopped += _server_Stopped;
+            _server.Starting += ServerStarting;
+            _server.Started += ServerStarted;
+            _server.Stopping += ServerStopping;
+            _server.Stopped += ServerStopped;
         }
 
-        private void _server_Stopped(object sender, EventArgs e)
+        private void ServerStopped(object sender, EventArgs e)
         {
             Logger.Info("Server has Stopped");
         }
 
-        private void _server_Stopping(object sender, EventArgs e)
+        private void ServerStopping(object sender, EventArgs e)
         {
             Logger.Info("Server is Stopping");
         }
 
-        private void _server_Started(object sender, EventArgs e)
+        private void ServerStarted(object sender, EventArgs e)
         {
             Logger.Info("Server has Started");
         }
 
-        private void _server_Starting(object sender, EventArgs e)
+        private void ServerStarting(object sender, EventArgs e)
         {
             Logger.Info("Server is Starting");
         }
