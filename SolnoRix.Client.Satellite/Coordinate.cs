@@ -19,7 +19,7 @@ namespace SolnoRix.Client.Satellite
         public Coordinate(CoordinateType type, double decimalDegrees)
         {
             CoordinateType = type;
-            DisplayValue = DecimalDegreestoDegreesMinutesSeconds(decimalDegrees, CoordinateType);
+            DisplayValue = DecimalDegreesToDegreesMinutesSeconds(decimalDegrees, CoordinateType);
         }
         /// <summary>
         /// Constructor that takes the coordinate type and position in decimal minutes
@@ -34,7 +34,7 @@ namespace SolnoRix.Client.Satellite
             // Decimal minutes are folded into degrees first, so 55 and 39.93 become 55.6655 before
             // formatting. The minutes take the sign of the degrees, so -1 and 15.5 become -1.2583.
             degrees += (degrees < 0 ? -decimalMinutes : decimalMinutes) / 60.0;
-            DisplayValue = DecimalDegreestoDegreesMinutesSeconds(degrees, CoordinateType);
+            DisplayValue = DecimalDegreesToDegreesMinutesSeconds(degrees, CoordinateType);
         }
         #endregion
         #region Public Properties
@@ -52,7 +52,7 @@ namespace SolnoRix.Client.Satellite
         /// <summary>
         /// Converts -118.59870306 to 118°35'55"W
         /// </summary>
-        private static String DecimalDegreestoDegreesMinutesSeconds(double coordinate, CoordinateType type)
+        private static String DecimalDegreesToDegreesMinutesSeconds(double coordinate, CoordinateType type)
         {
             // The sign is taken off first so that flooring works on the magnitude, and it comes
             // back only as the hemisphere letter.
@@ -80,12 +80,10 @@ namespace SolnoRix.Client.Satellite
                     degrees++;
                 }
             }
-            char zeroChar;
-            Char.TryParse("0", out zeroChar);
-            var deg = degrees.ToString(CultureInfo.InvariantCulture);
-            var minu = minutes.ToString(CultureInfo.InvariantCulture).PadLeft(2, zeroChar);
-            var sec = seconds.ToString(CultureInfo.InvariantCulture).PadLeft(2, zeroChar);
-            var displayValue = $"{deg}°{minu}'{sec}\"";
+            var degreesText = degrees.ToString(CultureInfo.InvariantCulture);
+            var minutesText = minutes.ToString(CultureInfo.InvariantCulture).PadLeft(2, '0');
+            var secondsText = seconds.ToString(CultureInfo.InvariantCulture).PadLeft(2, '0');
+            var displayValue = $"{degreesText}°{minutesText}'{secondsText}\"";
             // Any other coordinate type gets no hemisphere letter, so its negative values lose
             // their sign in the output.
             switch (type)

@@ -163,13 +163,13 @@ namespace SolnoRix.Client.Satellite.Terminal
         /// <summary>
         /// Called when update position.
         /// </summary>
-        /// <param name="lattitude">The lattitude.</param>
+        /// <param name="latitude">The latitude.</param>
         /// <param name="longitude">The longitude.</param>
         /// <param name="fixType">Type of the fix.</param>
         /// <param name="fixDateTime">The fix date time.</param>
-        protected void OnPositioning(double lattitude, double longitude, string fixType, DateTime fixDateTime)
+        protected void OnPositioning(double latitude, double longitude, string fixType, DateTime fixDateTime)
         {
-            var e = new PositioningEventArgs(lattitude, longitude, fixType, fixDateTime);
+            var e = new PositioningEventArgs(latitude, longitude, fixType, fixDateTime);
             // The formatted position is cached before the event fires, so handlers reading
             // LastKnownPosition get this fix.
             _lastKnownPosition = e.Position;
@@ -192,7 +192,7 @@ namespace SolnoRix.Client.Satellite.Terminal
         public event SatelliteExceptionEventHandler Exception;
         #endregion
 
-        #region ISatelliteController Implementation
+        #region ITerminalController Implementation
 
         public abstract void Initialise();
         public abstract void Close();

@@ -74,7 +74,7 @@ namespace SolnoRix.Client.Satellite.Terminal.Iridium
             // several fields yields only the first match.
             while ((line = reader.ReadLine()) != null)
             {
-                // Check lattitude
+                // Check latitude
                 var latitudeMatch = _latitudeRegex.Match(line);
                 if (latitudeMatch.Success)
                 {
@@ -174,12 +174,12 @@ namespace SolnoRix.Client.Satellite.Terminal.Iridium
             try
             {
                 // Do the conversion
-                var d = int.Parse(degrees);
-                var dm = double.Parse(decimalMinutes, CultureInfo.InvariantCulture);
+                var wholeDegrees = int.Parse(degrees);
+                var minutes = double.Parse(decimalMinutes, CultureInfo.InvariantCulture);
 
                 // The sign comes from the text, so "-00" still gives a negative value: "-05" and
                 // "30.000" become -5.5.
-                var value = Math.Abs(d) + (dm / 60);
+                var value = Math.Abs(wholeDegrees) + (minutes / 60);
                 return degrees.StartsWith("-") ? -value : value;
             }
             catch
@@ -214,7 +214,7 @@ namespace SolnoRix.Client.Satellite.Terminal.Iridium
             }
         }
 
-        #region ISatelliteController Implementation
+        #region ITerminalController Implementation
 
         public override string TerminalName => "Iridium OpenPort";
 

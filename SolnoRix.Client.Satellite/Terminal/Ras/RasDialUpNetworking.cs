@@ -39,7 +39,7 @@ namespace SolnoRix.Client.Satellite.Terminal.Ras
             _overwritePhonebookEntry = overwritePhonebookEntry;
         }
 
-        #region ISatelliteController Implementation
+        #region ITerminalController Implementation
 
         public override string TerminalName => $"RAS: {_deviceName} {_dialString}";
 
@@ -158,9 +158,9 @@ namespace SolnoRix.Client.Satellite.Terminal.Ras
                 // Check to see if this message indicates an error.
                 if (e.ErrorCode != 0)
                 {
-                    var @error = $"RAS Error: {e.ErrorCode} {e.ErrorMessage}";
-                    Logger.Warn(@error);
-                    OnException(new Exception(@error));
+                    var error = $"RAS Error: {e.ErrorCode} {e.ErrorMessage}";
+                    Logger.Warn(error);
+                    OnException(new Exception(error));
                 }
             }
             catch (Exception ex)
