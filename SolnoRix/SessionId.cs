@@ -130,14 +130,14 @@ namespace SolnoRix
                     return InstallationIdValidationResult.Empty;
                 }
 
-                InstallationId guidValue;
+                InstallationId installationId;
                 
-                if (!InstallationId.TryParse(valueString, out guidValue))
+                if (!InstallationId.TryParse(valueString, out installationId))
                 {
                     return InstallationIdValidationResult.InvalidFormat;
                 }
                 // A well-formed all-zero Guid parses but is reported as NotSet, not as Ok.
-                if (Guid.Empty.Equals(guidValue.Guid))
+                if (Guid.Empty.Equals(installationId.Guid))
                 {
                     return InstallationIdValidationResult.NotSet;
                 }
