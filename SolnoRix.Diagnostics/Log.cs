@@ -25,7 +25,7 @@ namespace SolnoRix.Diagnostics
 				if (level == null) { level = LogLevel.Info; }
 
 				// Create targets and add them to the configuration 
-				var shared = new FileTarget
+				var fileTarget = new FileTarget
 				{
 					Name = "DefaultFileTarget",
 					Layout = @"${longdate} ${level} ${callsite:className=True:fileName=False:includeSourcePath=False:methodName=True} ${message} ${exception:format=tostring}",
@@ -44,7 +44,7 @@ namespace SolnoRix.Diagnostics
 				var wrapper = new AsyncTargetWrapper
 				{
 					Name = "AsyncDefaultFileTarget",
-					WrappedTarget = shared,
+					WrappedTarget = fileTarget,
 					QueueLimit = 5000,
 					OverflowAction = AsyncTargetWrapperOverflowAction.Discard
 				};
