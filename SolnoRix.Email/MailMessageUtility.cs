@@ -94,21 +94,21 @@ namespace SolnoRix.Email
 
             IList<string> headerValues = new List<string>();
 
-            foreach (var headers in message.Headers)
+            foreach (var header in message.Headers)
             {
                 // Empty values are skipped, so a blank Received header does not add to the hop
                 // count.
-                if (headers.Key.Equals(headerName, StringComparison.InvariantCultureIgnoreCase) && !string.IsNullOrEmpty(headers.Value.Value))
+                if (header.Key.Equals(headerName, StringComparison.InvariantCultureIgnoreCase) && !string.IsNullOrEmpty(header.Value.Value))
                 {
-                    headerValues.Add(headers.Value.Value);
+                    headerValues.Add(header.Value.Value);
                 }
             }
 
-            foreach (HeaderField duplicateHeaders in message.Headers.Duplicates)
+            foreach (HeaderField duplicateHeader in message.Headers.Duplicates)
             {
-                if (duplicateHeaders.Name.Equals(headerName, StringComparison.InvariantCultureIgnoreCase) && !string.IsNullOrEmpty(duplicateHeaders.Value))
+                if (duplicateHeader.Name.Equals(headerName, StringComparison.InvariantCultureIgnoreCase) && !string.IsNullOrEmpty(duplicateHeader.Value))
                 {
-                    headerValues.Add(duplicateHeaders.Value);
+                    headerValues.Add(duplicateHeader.Value);
                 }
             }
 
