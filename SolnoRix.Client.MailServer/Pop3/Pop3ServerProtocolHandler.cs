@@ -491,7 +491,7 @@ namespace SolnoRix.Client.MailServer.Pop3
 
         #region IProtocolHandler Members
 
-        public bool IsProtocolFinshed
+        public bool IsProtocolFinished
         {
             get { return _quitting; }
         }

@@ -327,7 +327,7 @@ namespace SolnoRix.Client.MailServer.Smtp
 
         #region IProtocolHandler Members
 
-        public bool IsProtocolFinshed
+        public bool IsProtocolFinished
         {
             get
             {

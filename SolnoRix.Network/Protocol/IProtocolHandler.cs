@@ -6,7 +6,7 @@ namespace SolnoRix.Network.Protocol
     /// </summary>
     public interface IProtocolHandler
     {
-        bool IsProtocolFinshed
+        bool IsProtocolFinished
         {
             get;
         }

@@ -79,8 +79,8 @@ namespace SolnoRix.Network.SocketServer
             {
                 var sent = _clientSocket.EndSend(ar);
                 // A zero-byte send or a finished protocol ends the session, so a handler must set
-                // IsProtocolFinshed only after its last data has been handed out by Read.
-                if(sent > 0 && !_protocolHandler.IsProtocolFinshed)
+                // IsProtocolFinished only after its last data has been handed out by Read.
+                if(sent > 0 && !_protocolHandler.IsProtocolFinished)
                 {
                     byte[] data = _protocolHandler.Read();
                     if(data != null)

@@ -15,7 +15,7 @@ namespace SolnoRix.Network.Protocol.Http
     {
         private static readonly NLog.Logger Logger = NLog.LogManager.GetCurrentClassLogger();
 
-        private const string SeverName = "Simple File Server";
+        private const string ServerName = "Simple File Server";
         private readonly DirectoryInfo _localFileStore;
 
         private readonly LineBuffer _commandBuffer = new LineBuffer();
@@ -45,7 +45,7 @@ namespace SolnoRix.Network.Protocol.Http
             var body = "<html><body>400 Bad Request</body></html>";
             var sb = new StringBuilder();
             sb.AppendFormat("HTTP/1.0 400 Bad Request\r\n");
-            sb.AppendFormat("Server: {0}\r\n", SeverName);
+            sb.AppendFormat("Server: {0}\r\n", ServerName);
             sb.AppendFormat("Content-Type: text/html\r\n");
             sb.AppendFormat("Content-Length: {0}\r\n", body.Length);
             sb.AppendFormat("\r\n");
@@ -59,7 +59,7 @@ namespace SolnoRix.Network.Protocol.Http
             var body = "<html><body>500 Internal Server Error</body></html>";
             var sb = new StringBuilder();
             sb.AppendFormat("HTTP/1.0 500 Internal Server Error\r\n");
-            sb.AppendFormat("Server: {0}\r\n", SeverName);
+            sb.AppendFormat("Server: {0}\r\n", ServerName);
             sb.AppendFormat("Content-Type: text/html\r\n");
             sb.AppendFormat("Content-Length: {0}\r\n", body.Length);
             sb.AppendFormat("\r\n");
@@ -73,7 +73,7 @@ namespace SolnoRix.Network.Protocol.Http
             var body = string.Format("<html><body>404 Not Found {0}</body></html>", WebUtility.HtmlEncode(uriString));
             var sb = new StringBuilder();
             sb.AppendFormat("HTTP/1.0 404 Not Found\r\n");
-            sb.AppendFormat("Server: {0}\r\n", SeverName);
+            sb.AppendFormat("Server: {0}\r\n", ServerName);
             sb.AppendFormat("Content-Type: text/html\r\n");
             sb.AppendFormat("Content-Length: {0}\r\n", body.Length);
             sb.AppendFormat("\r\n");
@@ -87,7 +87,7 @@ namespace SolnoRix.Network.Protocol.Http
             var body = string.Format("<html><body>Directory Listing Denied: {0}</body></html>", WebUtility.HtmlEncode(uriString));
             var sb = new StringBuilder();
             sb.AppendFormat("HTTP/1.0 403 Forbidden\r\n");
-            sb.AppendFormat("Server: {0}\r\n", SeverName);
+            sb.AppendFormat("Server: {0}\r\n", ServerName);
             sb.AppendFormat("Content-Type: text/html\r\n");
             sb.AppendFormat("Content-Length: {0}\r\n", body.Length);
             sb.AppendFormat("\r\n");
@@ -102,7 +102,7 @@ namespace SolnoRix.Network.Protocol.Http
 
             var sb = new StringBuilder();
             sb.AppendFormat("HTTP/1.0 200 OK\r\n");
-            sb.AppendFormat("Server: {0}\r\n", SeverName);
+            sb.AppendFormat("Server: {0}\r\n", ServerName);
             // In the HTTP date format (RFC 1123, GMT).
             sb.AppendFormat("Last-Modified:  {0}\r\n", fi.LastWriteTimeUtc.ToString("R"));
 
@@ -223,7 +223,7 @@ namespace SolnoRix.Network.Protocol.Http
             }
         }
 
-        public bool IsProtocolFinshed
+        public bool IsProtocolFinished
         {
             get
             {
