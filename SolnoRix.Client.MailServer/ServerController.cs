@@ -91,7 +91,7 @@ namespace SolnoRix.Client.MailServer
                 InitialiseLogging();
 
                 var dataFolder = new MailServerDataFolder();
-                var localSettingsFile = new ClientSpecificSettingsFile("MailServer.xml", "MailServer.config", dataFolder.DataFolder);
+                var localSettingsFile = new ClientSpecificSettingsFile(MailServerSettings.InitialSettingsFileName, MailServerSettings.WorkingSettingsFileName, dataFolder.DataFolder);
 
                 if (!localSettingsFile.Exists)
                 {
