@@ -321,7 +321,7 @@ namespace SolnoRix.Client.MailServer.Options
                 var dataFolder = new MailServerDataFolder();
                 // The working settings file lives in the data folder. If it is missing, it is
                 // created from the client-specific template before it is read.
-                var settingsFile = new ClientSpecificSettingsFile("MailServer.xml", "MailServer.config", dataFolder.DataFolder);
+                var settingsFile = new ClientSpecificSettingsFile(MailServerSettings.InitialSettingsFileName, MailServerSettings.WorkingSettingsFileName, dataFolder.DataFolder);
 
                 if (!settingsFile.Exists)
                 {
