@@ -55,8 +55,7 @@ namespace SolnoRix.Wcf
 
                 if (_instanceProvider != null)
                 {
-                    InstanceProviderServiceBehavior instanceProviderServiceBehavior = new InstanceProviderServiceBehavior(_instanceProvider);
-                    _serviceHost.Description.Behaviors.Add(instanceProviderServiceBehavior);
+                    _serviceHost.Description.Behaviors.Add(new InstanceProviderServiceBehavior(_instanceProvider));
                 }
 
                 _serviceHost.Closed += ServiceHostClosed;

@@ -57,8 +57,7 @@ namespace SolnoRix.Wcf
 
                 if (_instanceProvider != null)
                 {
-                    InstanceProviderServiceBehavior instanceProviderServiceBehavior = new InstanceProviderServiceBehavior(_instanceProvider);
-                    _wcfServiceHost.Description.Behaviors.Add(instanceProviderServiceBehavior);
+                    _wcfServiceHost.Description.Behaviors.Add(new InstanceProviderServiceBehavior(_instanceProvider));
                 }
 
                 _wcfServiceHost.Closed += ServiceHostClosed;
